@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// POST body for the cards request, with one entry per requested hour.
+/// </summary>
+[Serializable]
+public class CardTime
+{
+    public Body[] Time;
+
+    /// <summary>
+    /// Every entry gets the day after date; the Day comment says a given hour today maps to that
+    /// hour tomorrow.
+    /// </summary>
+    public CardTime(DateTime date, params int[] hours)
+    {
+        List<Body> list = new List<Body>();
+
+        foreach (int h in hours)
+        {
+            Body hb = new Body(date, h);
+            list.Add(hb);
+        }
+
+        Time = list.ToArray();
+    }
+
+    public class Body
+    {
+        public string Day; //日期的Today，这样显示的才是现在，然后今天的19点就是明天的19点
+        public int Hour;
+
+        public Body(DateTime date, int hour)
+        {
+            Day = DateToTomorrowString(date);
+
+            Hour = hour;
+        }
+
+        /// <summary>
+        /// Formats as zero-padded yyyy-MM-dd; 2024-12-31 gives "2025-01-01".
+        /// </summary>
+        private string DateToTomorrowString(DateTime date)
+        {
+            DateTime date2 = date.AddDays(1);
+
+            string _year = date2.Year.ToString();
+            string _month;
+            if (date2.Month < 10)
+            {
+                _month = "0" + date2.Month.ToString();
+            }
+            else
+            {
+                _month = date2.Month.ToString();
+            }
+            string _day;
+            if (date2.Day < 10)
+            {
+                _day = "0" + date2.Day.ToString();
+            }
+            else
+            {
+                _day = date2.Day.ToString();
+            }
+
+            return _year + "-" + _month + "-" + _day;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty behaviour with no fields and no logic.
+/// </summary>
+public class MRFair : MonoBehaviour
+{
+    void Start()
+    {
+
+
+    }
+    void Update()
+    {
+
+
+    }
+}
