@@ -14,6 +14,8 @@ public class GetDataFromServer : MonoBehaviour
 
     public int mrf_test_id = 99;
     public int annouce_test_id = 99;
+    [Tooltip("服务器地址")]
+    public string serverUrl = "http://203.0.113.10:8080";
     [Tooltip("请在服务器列表输入id从1~max的内容，没有内容会报错！")]
     int mrf_ads_index_max = 21;
 
@@ -185,7 +187,7 @@ public class GetDataFromServer : MonoBehaviour
 
             State dataState = State.wait;
 
-            string uri = "http://203.0.113.10:8080/v1/cards/";
+            string uri = serverUrl + "/v1/cards/";
 
             StartCoroutine(HttpPost(uri, bePostJson,
                 (State state) => 
@@ -244,7 +246,7 @@ public class GetDataFromServer : MonoBehaviour
             sixCoro = true;
 
             string json_ = "";
-            string uri = "http://203.0.113.10:8080/v1/cards/";
+            string uri = serverUrl + "/v1/cards/";
 
             int times = 0;
             // Up to 10 tries. It stops once sixTreeSpecies is not null, so a later call does
@@ -317,7 +319,7 @@ public class GetDataFromServer : MonoBehaviour
 
             State dataState = State.wait;
 
-            string uri = "http://203.0.113.10:8080/v1/clock/";
+            string uri = serverUrl + "/v1/clock/";
 
             StartCoroutine(GetRequest(uri, (State state) => dataState = state , (string json) => json_ = json));
 
@@ -436,7 +438,7 @@ public class GetDataFromServer : MonoBehaviour
 
                 int times = 0;
                 string js = "";
-                StartCoroutine(GetMessage("http://203.0.113.10:8080/v1/messages/ads/", id,
+                StartCoroutine(GetMessage(serverUrl + "/v1/messages/ads/", id,
                     (string messageJs) =>
                     {
                         js = messageJs;
@@ -492,7 +494,7 @@ public class GetDataFromServer : MonoBehaviour
 
             int times = 0;
             string js = "";
-            StartCoroutine(GetMessage("http://203.0.113.10:8080/v1/messages/announce/", id,
+            StartCoroutine(GetMessage(serverUrl + "/v1/messages/announce/", id,
                 (string messageJs) =>
                 {
                     js = messageJs;
@@ -530,7 +532,7 @@ public class GetDataFromServer : MonoBehaviour
             int times = 0;
             string js = "";
             // Weather is read from the announce endpoint with a date id.
-            StartCoroutine(GetMessage("http://203.0.113.10:8080/v1/messages/announce/", id,
+            StartCoroutine(GetMessage(serverUrl + "/v1/messages/announce/", id,
                 (string messageJs) =>
                 {
                     js = messageJs;
@@ -582,11 +584,6 @@ public class GetDataFromServer : MonoBehaviour
                 }
 
                 State dataState = State.wait;
-
-                // Resets the clock to loading and sets clockCoro, which blocks GetClock until it
-                // is released.
-                realClock = new Clock("n", "n");
-                clockCoro = true;
 
                 string url = uri + id;
 
@@ -642,7 +639,7 @@ public class GetDataFromServer : MonoBehaviour
 
             int times = 0;
             string js = "";
-            StartCoroutine(GetMessage("http://203.0.113.10:8080/v1/messages/plot/", id,
+            StartCoroutine(GetMessage(serverUrl + "/v1/messages/plot/", id,
                 (string messageJs) =>
                 {
                     js = messageJs;

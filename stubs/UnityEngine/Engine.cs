@@ -40,6 +40,18 @@ namespace UnityEngine
         }
         internal static List<GameObject> AllObjects() => all.Where(g => !g.destroyed).ToList();
 
+        /// <summary>Host side: finds an object by path "root/child/...", active or not.</summary>
+        public static GameObject FindPath(string path)
+        {
+            var parts = path.Trim('/').Split('/');
+            foreach (var root in AllObjects().Where(g => g.transform.parent == null && g.name == parts[0]))
+            {
+                var t = parts.Length == 1 ? root.transform : root.transform.Find(string.Join("/", parts.Skip(1)));
+                if (t != null) return t.gameObject;
+            }
+            return null;
+        }
+
         /// <summary>Host side: registers the code that builds a scene for SceneManager.</summary>
         public static void RegisterScene(string name, Action build) => scenes[name] = build;
 

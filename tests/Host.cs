@@ -1,0 +1,80 @@
+// Test helpers: the game server stand-in and the example, each started as its own process, as a
+// player would run them; and an in-process scene for the rules' tests.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>The server stand-in on a free port of 127.0.0.1, for one test class.</summary>
+    public sealed class Server : IDisposable
+    {
+        readonly Process process;
+        public readonly string Url;
+
+        public Server()
+        {
+            int port = FreePort();
+            Url = "http://127.0.0.1:" + port;
+            process = Start("GameServer.dll", port.ToString());
+            for (int i = 0; i < 100; i++)
+            {
+                try { new WebClientProbe().Get(Url + "/v1/clock/"); return; } catch { Thread.Sleep(100); }
+            }
+        }
+
+        public static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        internal static Process Start(string dll, string args)
+        {
+            var info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, dll) + "\" " + args)
+            {
+                RedirectStandardOutput = true, RedirectStandardError = true, RedirectStandardInput = true, UseShellExecute = false,
+                StandardOutputEncoding = System.Text.Encoding.UTF8
+            };
+            return Process.Start(info);
+        }
+
+        public void Dispose() { try { process.Kill(true); } catch { } process.Dispose(); }
+
+        class WebClientProbe
+        {
+            public void Get(string url) { using var c = new System.Net.Http.HttpClient(); c.GetStringAsync(url).Wait(); }
+        }
+    }
+
+    /// <summary>Runs the example on typed commands against a server and a data folder.</summary>
+    public static class Example
+    {
+        public static string NewDataFolder()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "hill-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        /// <summary>Runs the commands and returns everything the run printed.</summary>
+        public static string Run(string serverUrl, string data, string commands, float timescale = 1f)
+        {
+            var script = Path.Combine(data, "script.txt");
+            File.WriteAllText(script, commands);
+            using var p = Server.Start("Example.dll", "--server " + serverUrl + " --data \"" + data + "\" --script \"" + script + "\" --timescale " + timescale.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            var output = p.StandardOutput.ReadToEndAsync();
+            if (!p.WaitForExit(180000)) { p.Kill(true); throw new TimeoutException("the example did not end"); }
+            return output.Result;
+        }
+    }
+}
