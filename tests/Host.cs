@@ -78,3 +78,18 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    /// <summary>For the rules' tests: a clean engine and a fresh save folder in this process, frames not paced.</summary>
+    public static class Fresh
+    {
+        public static string Start()
+        {
+            UnityEngine.Engine.Reset();
+            UnityEngine.Engine.RealTimePacing = false;
+            UnityEngine.Application.persistentDataPath = Example.NewDataFolder();
+            return UnityEngine.Application.persistentDataPath;
+        }
+    }
+}
