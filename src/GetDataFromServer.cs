@@ -132,9 +132,7 @@ public class GetDataFromServer : MonoBehaviour
 
         yield return unityWeb.SendWebRequest();
 
-        // isDone is true after the yield even on failure, so this else branch is never reached;
-        // network errors end up in the quote check.
-        if (unityWeb.isDone)
+        if (!unityWeb.isNetworkError)
         {
             string json = unityWeb.downloadHandler.text;
             if (json[0] == '"')
