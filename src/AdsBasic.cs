@@ -34,6 +34,7 @@ public class AdsBasic : MonoBehaviour
             MobileAds.Initialize(initStatus => { });
         }
         initia = true;
+        CreateAndLoadRewardedAd();
 
         if (testAds)
         {

@@ -513,7 +513,7 @@ public class GetCard : MonoBehaviour
         int count = 0;
         GetDataFromServer.instance.GetCard(date, hours);
         bool got = false;
-        while (GetDataFromServer.treeSpecies == blankTreeIndex)
+        while (GetDataFromServer.treeSpecies[0] == blankTreeIndex[0])
         {
             if (++count > GetDataFromServer.normalWaitFrame + 1)
             {

@@ -226,8 +226,6 @@ public class GetDataFromServer : MonoBehaviour
 
             index(temp);
 
-            // The flag stays set for a second after finishing, which throttles repeat calls.
-            yield return new WaitForSeconds(1);
             getcardCoro = false;
         }
     }

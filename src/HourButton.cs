@@ -149,6 +149,8 @@ public class HourButton : MonoBehaviour
             }
             if (Call_RefreshReserveHour != null)
                 Call_RefreshReserveHour();
+            today_reserve.my_date = DateTime.Now.AddDays(testDay).ToUniversalTime().AddHours(8);
+            ES3.Save("today_reserve", today_reserve, new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER"));
             // The first slot left at -66 becomes the next free slot for the following selection.
             for (int i = 0; i < today_reserve.reserved_hours.Length; i++)
             {

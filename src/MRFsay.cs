@@ -159,6 +159,7 @@ public class MRFsay : ReadCsv
         {
             historyFirstCome = true;
             mrfComeDate = DateTime.Now.ToShortDateString() + ";1";
+            ComeOnMRF(false);
 
         }
         else
@@ -221,8 +222,7 @@ public class MRFsay : ReadCsv
     {
         if (!HouseMenu.allow_houseMenu) { return; }
 
-        // Saves the date once per session on the first click, so a walk-off date set by GoAway is
-        // only stored by this path or by CheckDate.
+        // Saves the date once per session on the first click; GoAway saves its own walk-off date.
         if (!save)
         {
             save = true;
@@ -509,6 +509,7 @@ public class MRFsay : ReadCsv
 
         // The ";8" marker makes later visits that day roll against affection again.
         mrfComeDate = DateTime.Now.ToShortDateString() + ";8";
+        ES3.Save("mrfComeDate", mrfComeDate, settings);
     }
 
     /// <summary>

@@ -152,15 +152,12 @@ public class SeedPanel : ReadCsv
     {
         longerPanel.SetActive(false);
     }
-    /// <summary>
-    /// ChangeLifeDays fires before prolongDays is set, so LongerDaysText shows the previous value.
-    /// </summary>
     public void LongerHowManyDays(int days)
     {
-        if (ChangeLifeDays != null)
-            ChangeLifeDays();
         longerLifeTime = true;
         prolongDays = days;
+        if (ChangeLifeDays != null)
+            ChangeLifeDays();
     }
     /// <summary>
     /// Cost order: a video ad, then a selected item, then the seed. A value of 0 days means nothing
@@ -172,10 +169,10 @@ public class SeedPanel : ReadCsv
             return;
         if (ObjectsMaster.beUsedObject == Objects.Video)
         {
-            VideoAds.instance.ShowRewardedVideo();
             // The clicked tree is kept because the reward arrives later, after currentClickTree
             // may have changed.
             videoChooseTree = TreeSelf.currentClickTree;
+            VideoAds.instance.ShowRewardedVideo();
         }
         else if (ObjectsMaster.beUsedObject != Objects.none)
         {

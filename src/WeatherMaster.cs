@@ -59,7 +59,7 @@ public class WeatherMaster : MonoBehaviour
         {
             today_weather = testW;
         }
-        else if (saveTodayWeather != "" && saveTodayWeather.Contains(";"))
+        else if (saveTodayWeather.StartsWith(System.DateTime.Now.ToShortDateString() + ";"))
         {
             string[] str = saveTodayWeather.Split(';');
             if (str.Length == 2 && str[0] == System.DateTime.Now.ToShortDateString())

@@ -96,19 +96,13 @@ public class ShowCard : MonoBehaviour
                 return;
             }
             //抬起后一帧允许滑动识别
-            if (touch.phase == TouchPhase.Canceled)
+            if (touch.phase == TouchPhase.Began)
             {
                 allowSildeCheck = true;
             }
             if (!allowSildeCheck)
             {
                 return;
-            }
-            // Detection still runs on the Began frame. Later frames of the same touch return early
-            // until a Canceled phase reopens detection.
-            if (touch.phase == TouchPhase.Began)
-            {
-                allowSildeCheck = false;
             }
             //滑动速度够快
             if (Vector2.SqrMagnitude(Slide.speed) > 10f)//速度大点才方便窜动

@@ -67,7 +67,7 @@ public class ShowNewCard : MonoBehaviour
         beChoosedCard.SetActive(true);
         gameObject.SetActive(true);
         button.interactable = true;
-        transform.parent.parent.gameObject.SetActive(false);
+        transform.parent.parent.gameObject.SetActive(true);
         if (amount)
         {
             amount.text = CardMaster.newCards.Count.ToString() + "张！";

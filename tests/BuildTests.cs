@@ -34,7 +34,7 @@ namespace Tests
                 table.fileName = "treename";
             });
             Assert.NotNull(table.m_ArrayData);
-            Assert.NotEqual("", table.GetStringByIdAndName("1", "name"));
+            Assert.Equal("梅花", table.GetStringByIdAndName("prunus", "name"));
             Assert.Equal("", table.GetStringByIdAndName("no such id", "name"));
         }
 

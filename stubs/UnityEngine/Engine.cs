@@ -131,12 +131,11 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 foreach (var child in go.transform.children.ToList()) DestroyNow(child.gameObject);
-                foreach (var c in go.components.ToList())
-                {
-                    if (go.wasActive) Deactivate(c);
-                    if (c is MonoBehaviour mb && mb.awoken) Call(mb, "OnDestroy");
-                    c.destroyed = true;
-                }
+                // OnDisable and OnDestroy still find the object's other components, as in Unity.
+                var comps = go.components.ToList();
+                if (go.wasActive) foreach (var c in comps) Deactivate(c);
+                foreach (var c in comps) if (c is MonoBehaviour mb && mb.awoken) Call(mb, "OnDestroy");
+                foreach (var c in comps) c.destroyed = true;
                 go.transform.parentT?.children.Remove(go.transform);
                 go.destroyed = true;
                 all.Remove(go);
@@ -175,6 +174,7 @@ namespace UnityEngine
                 if (result is IEnumerator e) mb.StartCoroutine(e);
             }
             catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); }
+            catch (ArgumentException ex) { Debug.LogError(mb.GetType().Name + "." + name + ": " + ex.Message); }
             return true;
         }
 

@@ -8,7 +8,8 @@ namespace UnityEngine
 {
     public class RectTransform : Transform
     {
-        public Vector2 anchoredPosition;
+        /// <summary>Anchors and pivot at the centre: the local position's x and y, as in Unity.</summary>
+        public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
         public Vector2 sizeDelta = new Vector2(100, 100);
         public Vector2 offsetMax;
         public Vector2 offsetMin;
