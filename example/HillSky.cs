@@ -215,7 +215,7 @@ namespace Example
         {
             if (Input.touchCount != 1) return;
             var t = Input.GetTouch(0);
-            var e = new PointerEventData { position = t.position, delta = t.deltaPosition };
+            var e = new PointerEventData { position = t.position };
             if (t.phase == TouchPhase.Began)
             {
                 dragged = draggables.FirstOrDefault(g => g.activeInHierarchy && Contains((RectTransform)g.transform, t.position));

@@ -215,7 +215,7 @@ namespace UnityEngine
             foreach (var inv in invokes.Where(i => i.at <= Time.time).ToList())
             {
                 if (inv.owner.destroyed || !invokes.Contains(inv)) continue;
-                if (inv.repeat > 0) inv.at += inv.repeat; else invokes.Remove(inv);
+                invokes.Remove(inv);
                 Call(inv.owner, inv.method);
             }
             foreach (var co in coroutines.ToList()) co.Tick();
@@ -235,7 +235,7 @@ namespace UnityEngine
 
     internal class InvokeEntry
     {
-        public MonoBehaviour owner; public string method; public float at; public float repeat;
+        public MonoBehaviour owner; public string method; public float at;
     }
 
     public class MonoBehaviour : Behaviour
@@ -270,11 +270,6 @@ namespace UnityEngine
 
         /// <summary>Calls the method after t seconds of scaled time, even if the object was deactivated meanwhile.</summary>
         public void Invoke(string methodName, float time) => Engine.invokes.Add(new InvokeEntry { owner = this, method = methodName, at = Time.time + time });
-        public void InvokeRepeating(string methodName, float time, float repeatRate) =>
-            Engine.invokes.Add(new InvokeEntry { owner = this, method = methodName, at = Time.time + time, repeat = repeatRate });
-        public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.owner == this);
-        public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
-        public bool IsInvoking(string methodName) => Engine.invokes.Any(i => i.owner == this && i.method == methodName);
         public static void print(object message) => Debug.Log(message);
     }
 
@@ -302,14 +297,12 @@ namespace UnityEngine
             }
         }
     }
-    public class WaitForEndOfFrame : YieldInstruction { }
 
     public class AsyncOperation : YieldInstruction
     {
         internal bool done;
         public virtual bool isDone => done;
         public bool allowSceneActivation = true;
-        public float progress => isDone ? 1f : 0f;
     }
 
     public sealed class Coroutine : YieldInstruction

@@ -75,11 +75,9 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
-        public float gravityScale = 1f;
         public float drag;
-        public float mass = 1f;
         /// <summary>Values only: a force changes the velocity that the body keeps; nothing moves.</summary>
-        public void AddForce(Vector2 force) => velocity += force / mass;
+        public void AddForce(Vector2 force) => velocity += force;
     }
 
     public static class Physics

@@ -16,7 +16,6 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime => inFixedStep ? fixedDeltaTime : dt;
         public static float unscaledTime { get; private set; }
-        public static float unscaledDeltaTime => Engine.FrameTime;
         public static float realtimeSinceStartup => unscaledTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;

@@ -46,10 +46,9 @@ namespace UnityEngine.Networking
         public UploadHandler uploadHandler;
         public DownloadHandler downloadHandler;
         public string error { get; private set; }
-        public long responseCode { get; private set; }
+        long responseCode;
         public bool isNetworkError { get; private set; }
         public bool isHttpError => responseCode >= 400;
-        public bool isDone { get; private set; }
 
         public UnityWebRequest(string url, string method)
         {
@@ -87,7 +86,6 @@ namespace UnityEngine.Networking
                 isNetworkError = true;
                 error = e is TaskCanceledException ? "Request timeout" : "Cannot connect to destination host";
             }
-            isDone = true;
         }
 
         public void Dispose() => message.Dispose();

@@ -12,7 +12,6 @@ namespace UnityEngine
         public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
         public Vector2 sizeDelta = new Vector2(100, 100);
         public Vector2 offsetMax;
-        public Vector2 offsetMin;
         public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
     }
 
@@ -90,7 +89,6 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public Sprite sprite;
-        public float fillAmount = 1f;
         /// <summary>Sizes the RectTransform to the sprite; placeholder sprites keep the current size.</summary>
         public void SetNativeSize() { }
     }
@@ -139,7 +137,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public Vector2 position;
-        public Vector2 delta;
         public Camera pressEventCamera;
         public GameObject pointerEnter;
     }
