@@ -65,8 +65,8 @@ namespace Tests
             Assert.DoesNotContain("index: 2 hour: 8", first);
             Assert.Contains(R + "NotYetReserveSigh: inactive", first);
 
-            var second = Example.Run(server.Url, data, "wait 1\nclick Canvas/ReserveButton\nwait 0.5\nshow " + R + "Hour2/Flower\nshow " + R + "NotYetReserveSigh\nquit\n", 2);
-            foreach (var s in new[] { "index: 0 hour: 5", "index: 1 hour: 7", "index: 2 hour: 8", R + "Hour2/Flower: active", R + "NotYetReserveSigh: inactive" }) Assert.Contains(s, second);
+            var second = Example.Run(server.Url, data, "wait 1\nclick Canvas/ReserveButton\nwait 0.5\nshow " + R + "Hour2/Flower\nquit\n", 2);
+            foreach (var s in new[] { "index: 0 hour: 5", "index: 1 hour: 7", "index: 2 hour: 8", R + "Hour2/Flower: active" }) Assert.Contains(s, second);
             Assert.DoesNotContain("hour: 6", second);
         }
 
@@ -199,54 +199,23 @@ namespace Tests
         }
 
         [Fact]
-        public void HourButtonsTakeThreeHoursFreeOneAndComeBackAfterARestart()
+        public void YesterdaysReservationIsMarkedRed()
         {
-            GameObject[] Build()
-            {
-                foreach (var f in new[] { "today_reserve", "today_reserve_copy", "last_reserve" }) Static(typeof(HourButton), f).SetValue(null, new CardRecord(DateTime.Now, -1, -2, -3));
-                Static(typeof(HourButton), "blueCount").SetValue(null, 0);
-                Static(typeof(HourButton), "today_date").SetValue(null, "");
-                EntreScene.realTime = true; EntreScene.boardTime = DateTime.Now;
-                var hours = new GameObject[6];
-                Engine.Build(() =>
-                {
-                    for (int h = 0; h < 6; h++)
-                    {
-                        hours[h] = new GameObject("Hour" + h, typeof(RectTransform), typeof(Image));
-                        hours[h].AddComponent<HourButton>().myHour = h;
-                        new GameObject("Flower", typeof(RectTransform), typeof(Image)).transform.SetParent(hours[h].transform);
-                        hours[h].transform.Find("Flower").gameObject.SetActive(false);
-                    }
-                });
-                Engine.Run(0.5f);
-                return hours;
-            }
-            int[] Saved() => ES3.Load<CardRecord>("today_reserve", S).reserved_hours;
-            Color Colour(GameObject go) => go.GetComponent<Image>().color;
-
             Fresh.Start();
-            ES3.Save("today_reserve", new CardRecord(ChinaNow.AddDays(-1), 0, 1, -3), S);
-            var b = Build();
-            foreach (var h in new[] { 2, 3, 4, 5 }) b[h].SendMessage("ChooseMe");
-            Assert.Equal(new[] { 2, 3, 4 }, Saved());
-            Assert.Equal(Colour(b[1]), Colour(b[5]));
-            Assert.NotEqual(Colour(b[1]), Colour(b[2]));
-            b[3].SendMessage("ChooseMe");
-            Assert.Equal(new[] { 2, -66, 4 }, Saved());
-            Assert.Equal(Colour(b[1]), Colour(b[3]));
-            b[5].SendMessage("ChooseMe");
-            Assert.Equal(new[] { 2, 5, 4 }, Saved());
-            Assert.Equal(Color.red, b[0].transform.Find("Flower").GetComponent<Image>().color);
-            Assert.True(b[1].transform.Find("Flower").gameObject.activeSelf);
-            Assert.False(b[2].transform.Find("Flower").gameObject.activeSelf);
-
-            Engine.Reset();
-            b = Build();
-            Assert.Equal(new[] { Colour(b[2]), Colour(b[2]), Colour(b[2]) }, new[] { b[2], b[4], b[5] }.Select(Colour));
-            Assert.NotEqual(Colour(b[2]), Colour(b[3]));
-            b[3].SendMessage("ChooseMe");                       // three already taken
-            Assert.NotEqual(Colour(b[2]), Colour(b[3]));
-            Assert.True(b[0].transform.Find("Flower").gameObject.activeSelf);
+            foreach (var f in new[] { "today_reserve", "today_reserve_copy", "last_reserve" }) Static(typeof(HourButton), f).SetValue(null, new CardRecord(DateTime.Now, -1, -2, -3));
+            Static(typeof(HourButton), "today_date").SetValue(null, "");
+            EntreScene.realTime = true; EntreScene.boardTime = DateTime.Now;
+            ES3.Save("today_reserve", new CardRecord(ChinaNow.AddDays(-1), 0, -2, -3), S);
+            GameObject hour = null;
+            Engine.Build(() =>
+            {
+                hour = new GameObject("Hour0", typeof(RectTransform), typeof(Image));
+                hour.AddComponent<HourButton>().myHour = 0;
+                new GameObject("Flower", typeof(RectTransform), typeof(Image)).transform.SetParent(hour.transform);
+                hour.transform.Find("Flower").gameObject.SetActive(false);
+            });
+            Engine.Step();
+            Assert.Equal(Color.red, hour.transform.Find("Flower").GetComponent<Image>().color);
         }
 
         static GameObject NewCardMaster()

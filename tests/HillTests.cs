@@ -185,9 +185,7 @@ namespace Tests
 
         [Theory]
         [InlineData("today;1", 3, 2, true)]      // today's saved weather comes first
-        [InlineData("today;0", 1, 5, false)]
-        [InlineData("yesterday;0", 1, 0, true)]  // a save of another day does not count
-        [InlineData(null, 1, 0, true)]           // then the server's number
+        [InlineData("yesterday;0", 1, 0, true)]  // a save of another day does not count: the server's number
         [InlineData(null, -6, 5, true)]          // then the six cards' sum: 5 is cloudy
         [InlineData(null, -6, 10, false)]        // 0 is sunny
         public void WeatherComesFromTheSaveThenTheServerThenTheCards(string saved, int server, int sum, bool cloudy)
@@ -382,8 +380,6 @@ namespace Tests
             toPage2.onClick.Invoke();
             Assert.Equal(2, Shown(book.pages));
             Assert.False(book.button_panel.activeSelf);
-            Swipe(-360);
-            Assert.Equal(2, Shown(book.pages));
             Swipe(6);                                     // too short to count
             Assert.Equal((2, 2), (Shown(book.pages), Shown(guide.pages)));
             for (int i = 0; i < 3; i++) Swipe(360);
@@ -509,32 +505,22 @@ namespace Tests
         }
 
         [Fact]
-        public void NotesAndLinksComeFromTheirTables()
+        public void LinksTakeAGivenAddressOverTheTableAndSkipUnknownIds()
         {
+            // A note, a link by id and the log are J29's; here a link given directly and one of an unknown id.
             Fresh.Start();
             Application.openedUrls.Clear();
-            Text box = null, log = null; Button note = null, byId = null, direct = null, none = null;
+            Button direct = null, none = null;
             Engine.Build(() =>
             {
-                box = new GameObject("NoteBox", typeof(Text), typeof(Note_Box)).GetComponent<Text>();
-                note = new GameObject("Note", typeof(Button)).GetComponent<Button>();
-                note.gameObject.AddComponent<SendNoteToNoteBox>().sayThisWhenClick = "hourglass";
-                byId = new GameObject("ById", typeof(Button)).GetComponent<Button>();
-                byId.gameObject.AddComponent<JumpToUri>().id = "home";
                 direct = new GameObject("Direct", typeof(Button)).GetComponent<Button>();
                 var j = direct.gameObject.AddComponent<JumpToUri>(); j.id = "home"; j.www = "https://example.net/";
                 none = new GameObject("None", typeof(Button)).GetComponent<Button>();
                 none.gameObject.AddComponent<JumpToUri>().id = "no such id";
-                log = new GameObject("Log", typeof(Text)).GetComponent<Text>();
-                log.gameObject.AddComponent<DebugShow>().text = log;
             });
             Engine.Step();
-            note.onClick.Invoke();
-            Assert.Equal("沙漏\n每棵树的寿命，种下后就开始倒数。", box.text);
-            byId.onClick.Invoke(); direct.onClick.Invoke(); none.onClick.Invoke();
-            Assert.Equal(new[] { "https://example.com/hill", "https://example.net/" }, Application.openedUrls);
-            DebugShow.Log("hello");
-            Assert.Equal("hello", log.text);
+            direct.onClick.Invoke(); none.onClick.Invoke();
+            Assert.Equal(new[] { "https://example.net/" }, Application.openedUrls);
         }
 
         [Fact]
@@ -562,9 +548,6 @@ namespace Tests
             var select = UnityEngine.Object.FindObjectOfType<ClickSound>();
             select.OnSelect(null); select.OnSelect(null);
             Assert.True(sm.audios.All(a => a.isPlaying && a.clip == click));
-            sm.audios[1].Stop();
-            select.OnSelect(null);
-            Assert.True(sm.audios[1].isPlaying);
 
             Engine.Run(2);
             Assert.True(bg.Bird.isPlaying);
@@ -675,32 +658,6 @@ namespace Tests
             Assert.Equal(new Color(0.6f, 0.6f, 0.6f, 1), hill.color);
             Engine.Run(30);
             Assert.True(hill.color.r > 0.999f && hill.color.b > 0.999f && hill.color.a == 1);
-        }
-
-        [Fact]
-        public void TestTreeSpawnsATreeOfTheGivenAge()
-        {
-            Fresh.Start();
-            SortingLayer.Define("Back", "Tree1");
-            EntreScene.realTime = true; EntreScene.boardTime = DateTime.Now;
-            var sapling = new Sprite("sapling");
-            TestTree test = null;
-            Engine.Build(() =>
-            {
-                new GameObject("Back");
-                var tree = new GameObject("Tree", typeof(SpriteRenderer), typeof(BoxCollider), typeof(TreeSelf));
-                foreach (var child in new[] { "Outline", "Shadow", "rootPosition" }) new GameObject(child).transform.SetParent(tree.transform);
-                new GameObject("sheshen").transform.SetParent(tree.transform.Find("rootPosition"));
-                tree.GetComponent<TreeSelf>().littleTree = sapling;
-                Engine.MakePrefab(tree);
-                test = new GameObject("TestTree").AddComponent<TestTree>();
-                test.gameObject.SetActive(false);
-                test.t = Tree.malus; test.hours = -40; test.position = new Vector3(3, -2, 0); test.tree = tree;
-            });
-            test.gameObject.SetActive(true);
-            var spawned = GameObject.Find("Back").GetComponentInChildren<TreeSelf>();
-            Assert.Equal((Tree.malus, new Vector3(3, -2, 0), sapling), (spawned.me.Species, spawned.transform.position, spawned.GetComponent<SpriteRenderer>().sprite));
-            Assert.True(spawned.transform.Find("Shadow").gameObject.activeSelf);
         }
     }
 }

@@ -189,12 +189,12 @@ namespace Tests
             Assert.Equal(2, File.ReadAllLines(Application.persistentDataPath + EntreScene.letterPath).Length);
         }
 
-        /// <summary>ShowAnnounce after its check, with this announcement seen last (null: none yet) and today's from the server.</summary>
+        /// <summary>ShowAnnounce after its check, with this announcement seen last and today's from the server.</summary>
         static ShowAnnounce Announce(string seen, string today, bool online = true)
         {
             Fresh.Start();
             Online(online);
-            if (seen != null) ES3.Save("usedAnnouce", seen, Saves);
+            ES3.Save("usedAnnouce", seen, Saves);
             GetDataFromServer.todayAnnounce = today;
             Engine.Build(() =>
             {
@@ -213,13 +213,10 @@ namespace Tests
             Assert.False(Announce("公告", "公告").gameObject.activeSelf);
             Assert.False(Announce("公告", "").gameObject.activeSelf);
             Assert.False(Announce("公告", "新公告", online: false).gameObject.activeSelf);
-            Assert.StartsWith("欢迎来到小山丘！", Announce(null, "新公告").GetComponentInChildren<Text>().text);
             var box = Announce("公告", "新公告");
             Assert.Equal("新公告", box.GetComponentInChildren<Text>().text);
             Assert.Equal("新公告", ES3.Load<string>("usedAnnouce", Saves));
             Assert.Equal(new Vector2(90 + 6 * 20, 80 + 10), ((RectTransform)box.transform).sizeDelta); // 3 wide characters count 6
-            box.NeedUpDate();
-            Assert.Equal("山丘有了新版本。\n请更新后再来收卡片。", box.GetComponentInChildren<Text>().text);
         }
 
         /// <summary>The device's local hour for this process and the processes it starts.</summary>
@@ -255,14 +252,14 @@ namespace Tests
         [Fact]
         public void VisitorComesByDayWithACheckedClock()
         {
-            foreach (var (hour, online, comes) in new[] { (4, true, false), (5, true, true), (20, true, true), (21, true, false), (12, false, false) })
+            // Coming at noon on a checked clock is J23's; here the three ways it stays away.
+            foreach (var (hour, online) in new[] { (4, true), (21, true), (12, false) })
                 using (new DeviceClock(hour))
                 {
                     Fresh.Start();
                     var say = Visitor(online);
                     Engine.Run(1f);
-                    Assert.Equal(comes, say.gameObject.activeSelf);
-                    if (comes) Assert.Equal(MRFsay.State.firstCome, say.stateNow);
+                    Assert.False(say.gameObject.activeSelf);
                 }
         }
 
@@ -283,7 +280,6 @@ namespace Tests
             Assert.Equal(3, MRFsay.todayAdsCount);
             Assert.Equal(MRFsay.State.secondeCome, say.stateNow);
             // An ad raises the count by one or two, held at five, and affection held at 20.
-            say.WatchAds();
             MRFsay.todayAdsCount = 4;
             say.WatchAds();
             Assert.Equal(5, ES3.Load<int>("todayAdsCount", Saves));

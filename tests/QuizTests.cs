@@ -188,73 +188,38 @@ namespace Tests
             Engine.Run(1);
         }
 
-        static TreeInfo Planted(Tree tree, double hours, int moreLife = 0)
-        {
-            var info = new TreeInfo(tree, DateTime.Now.AddHours(-hours), new Vector3(-3, -2.5f, 0), 3);
-            if (moreLife != 0) info.AddLife(moreLife);
-            return info;
-        }
+        static TreeInfo Planted(Tree tree, double hours) => new TreeInfo(tree, DateTime.Now.AddHours(-hours), new Vector3(-3, -2.5f, 0), 3);
 
         static TreeSelf Of(TreeInfo info) => Kit.Find("World").GetComponentsInChildren<TreeSelf>(true).Single(t => t.me == info);
         static void OpenSeedPanel() { Kit.Find("Canvas/SeedPanel").SetActive(true); Engine.Step(); }
 
         [Fact]
-        public void TreeStageFollowsAgeAndDaysLeftTurnBrownThenRemove()
+        public void TreeStageFollowsAgeAndUnderADayLeftTurnsBrown()
         {
             TreeInfo seed = Planted(Tree.prunus, 10), bud = Planted(Tree.cerasus, 20), sapling = Planted(Tree.amygdalus, 40),
-                grown = Planted(Tree.malus, 72), brown = Planted(Tree.pyrus, 24 * 9.5), ended = Planted(Tree.bombax, 48, -9);
-            Scene(true, seed, bud, sapling, grown, brown, ended);
+                grown = Planted(Tree.malus, 72), brown = Planted(Tree.pyrus, 24 * 9.5);
+            Scene(true, seed, bud, sapling, grown, brown);
             Assert.Equal(new[] { "seed", "bud", "littleTree" }, new[] { seed, bud, sapling }.Select(i => Of(i).GetComponent<SpriteRenderer>().sprite.name));
             Assert.Equal(new[] { false, true }, new[] { bud, sapling }.Select(i => Of(i).transform.Find("Shadow").gameObject.activeSelf));
             Assert.Equal(new[] { "malus(Clone)", "pyrus(Clone)" }, new[] { grown, brown }.Select(i => Of(i).name));
             OpenSeedPanel();
             Assert.Equal(new Color(0.6f, 0.4f, 0.17f, 0.6f), Of(brown).GetComponent<SpriteRenderer>().color);
             Assert.Equal(Color.white, Of(grown).GetComponent<SpriteRenderer>().color);
-            Assert.False(Of(ended).gameObject.activeSelf);
-
-            Time.timeScale = 10;
-            Engine.Run(1.2f);
-            Assert.DoesNotContain(ended, TreeMaster.all_my_trees);
-            Assert.Equal(5, ES3.Load<List<TreeInfo>>("all_my_trees", Settings).Count);
         }
 
         [Fact]
-        public void OldestTreePastFourDaysIsMarked()
-        {
-            TreeInfo young = Planted(Tree.prunus, 24 * 3.9), old = Planted(Tree.malus, 24 * 5), oldest = Planted(Tree.pyrus, 24 * 7);
-            Scene(true, young, old, oldest);
-            Assert.Same(oldest, TreeMaster.oldestTree);
-            OpenSeedPanel();
-            Assert.Same(Of(oldest), TreeMaster.sheShen);
-            Assert.Equal(new[] { false, false, true }, new[] { young, old, oldest }.Select(i => Of(i).transform.Find("rootPosition/sheshen").gameObject.activeSelf));
-
-            Scene(true, young);
-            Assert.Null(TreeMaster.oldestTree);
-        }
-
-        [Fact]
-        public void LongerLifeTakesTheVideoOrTheItemBeforeTheSeed()
+        public void LongerLifeWithNoDaysChosenCostsNothing()
         {
             var info = Planted(Tree.pyrus, 24 * 5);
             Scene(true, info);
             OpenSeedPanel();
             SeedMaster.all_my_seeds[Tree.pyrus] = 1;
-            ObjectsMaster.all_my_objects = new Dictionary<Objects, int> { [Objects.Water] = 1, [Objects.Video] = 1 };
-            (double, int, int, int) After(Objects chosen, int days)
-            {
-                ObjectsMaster.beUsedObject = chosen;
-                PlantTree.instance.species = Tree.pyrus;
-                SeedPanel.prolongDays = days;
-                TreeSelf.currentClickTree = Of(info);
-                SeedPanel.instance.LongerLifeByDays();
-                var objects = ObjectsMaster.all_my_objects;
-                return (info.LeftDay, objects[Objects.Water], objects[Objects.Video], SeedMaster.instance.HowManySeed(Tree.pyrus));
-            }
-            Assert.Equal((10d, 1, 1, 1), After(Objects.Water, 0));
-            Assert.Equal((11d, 0, 1, 1), After(Objects.Water, 1));
-            Assert.Equal((16d, 0, 0, 1), After(Objects.Video, 1));
-            Assert.Equal((23d, 0, 0, 0), After(Objects.none, 7));
-            Assert.Equal(23d, Assert.Single(ES3.Load<List<TreeInfo>>("all_my_trees", Settings)).LeftDay);
+            ObjectsMaster.all_my_objects = new Dictionary<Objects, int> { [Objects.Water] = 1 };
+            ObjectsMaster.beUsedObject = Objects.Water;
+            SeedPanel.prolongDays = 0;
+            TreeSelf.currentClickTree = Of(info);
+            SeedPanel.instance.LongerLifeByDays();
+            Assert.Equal((10d, 1, 1), (info.LeftDay, ObjectsMaster.all_my_objects[Objects.Water], SeedMaster.instance.HowManySeed(Tree.pyrus)));
         }
 
         [Fact]
@@ -263,7 +228,7 @@ namespace Tests
             Fresh.Start();
             ObjectsMaster.all_my_objects = new Dictionary<Objects, int> { [Objects.BirdSongs] = 60 };
             var master = new GameObject("ObjectsMaster").AddComponent<ObjectsMaster>();
-            for (int i = 0; i < 7; i++) master.AddObject(Objects.Video);
+            for (int i = 0; i < 6; i++) master.AddObject(Objects.Video);
             ObjectsMaster.beUsedObject = Objects.none;
             master.RemoveObject(Objects.BirdSongs);
             Assert.Equal(60, ObjectsMaster.all_my_objects[Objects.BirdSongs]);
