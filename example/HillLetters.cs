@@ -20,12 +20,6 @@ namespace Example
             Kit.Button("AdsButton", Canvas, google.UserChoseToWatchAd, "看广告");
         }
 
-        static partial void WireLetters()
-        {
-            // Swipes turn the book's pages; a Slide elsewhere in the scene serves as well.
-            if (Object.FindObjectOfType<Slide>() == null) Kit.Find("Canvas/LetterBook").AddComponent<Slide>();
-        }
-
         /// <summary>SoundMaster's sources; returns the clip the typewriters play on each page.</summary>
         public static AudioClip Sounds(SoundMaster sound)
         {

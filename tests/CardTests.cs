@@ -204,7 +204,7 @@ namespace Tests
             Fresh.Start();
             foreach (var f in new[] { "today_reserve", "today_reserve_copy", "last_reserve" }) Static(typeof(HourButton), f).SetValue(null, new CardRecord(DateTime.Now, -1, -2, -3));
             Static(typeof(HourButton), "today_date").SetValue(null, "");
-            EntreScene.realTime = true; EntreScene.boardTime = DateTime.Now;
+            Fresh.Clock();
             ES3.Save("today_reserve", new CardRecord(ChinaNow.AddDays(-1), 0, -2, -3), S);
             GameObject hour = null;
             Engine.Build(() =>
@@ -308,7 +308,7 @@ namespace Tests
             ES3.Save("today_reserve", new CardRecord(twoDaysAgo, 1, 2, 4), S);
             Static(typeof(GetCard), "all_got_cards").SetValue(null, new List<CardRecord>());
             Static(typeof(GetCard), "waiting_list").SetValue(null, new List<CardRecord>());
-            EntreScene.realTime = true; EntreScene.boardTime = DateTime.Now;
+            Fresh.Clock();
             NewLettre.lettreState = NewLettre.State.none;
             GetDataFromServer.treeSpecies = new[] { -1 };
             ShowAnnounce announce = null;

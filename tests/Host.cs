@@ -91,5 +91,12 @@ namespace Tests
             UnityEngine.Application.persistentDataPath = Example.NewDataFolder();
             return UnityEngine.Application.persistentDataPath;
         }
+
+        /// <summary>The game's clock check, as passed (or failed) just now.</summary>
+        public static void Clock(bool verified = true)
+        {
+            EntreScene.realTime = verified;
+            EntreScene.boardTime = DateTime.Now;
+        }
     }
 }

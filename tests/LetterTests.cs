@@ -116,8 +116,7 @@ namespace Tests
 
         static void Online(bool online = true)
         {
-            EntreScene.realTime = online;
-            EntreScene.boardTime = DateTime.Now;
+            Fresh.Clock(online);
             ReadCsv.autoFillBooks = null;
             ReadCsvInFile.autoFillBooks = null;
         }

@@ -172,8 +172,7 @@ namespace Tests
         static void Scene(bool verifiedTime, params TreeInfo[] trees)
         {
             Fresh.Start();
-            EntreScene.realTime = verifiedTime;
-            EntreScene.boardTime = DateTime.Now;
+            Fresh.Clock(verifiedTime);
             TimeOnHill.day = true;
             TreeMaster.all_my_trees = trees.ToList();
             TreeMaster.oldestTree = null;

@@ -73,7 +73,7 @@ public abstract class ES3ObjectType : ES3Type
     }
 }
 
-/// <summary>A one-dimensional array, written as a JSON array of its elements.</summary>
+/// <summary>A one-dimensional array, written as a JSON array of its elements (a list too: see ES3ListType).</summary>
 public class ES3ArrayType : ES3Type
 {
     public ES3Type elementType;
@@ -86,7 +86,7 @@ public class ES3ArrayType : ES3Type
     protected override JsonNode WriteValue(object obj)
     {
         var json = new JsonArray();
-        foreach (object item in (Array)obj)
+        foreach (object item in (IEnumerable)obj)
             json.Add(elementType.Write(item));
         return json;
     }
@@ -102,22 +102,9 @@ public class ES3ArrayType : ES3Type
 }
 
 /// <summary>A List&lt;T&gt;, written as a JSON array of its elements.</summary>
-public class ES3ListType : ES3Type
+public class ES3ListType : ES3ArrayType
 {
-    public ES3Type elementType;
-
-    public ES3ListType(Type type) : base(type)
-    {
-        elementType = ES3TypeMgr.GetOrCreate(type.GetGenericArguments()[0]);
-    }
-
-    protected override JsonNode WriteValue(object obj)
-    {
-        var json = new JsonArray();
-        foreach (object item in (IList)obj)
-            json.Add(elementType.Write(item));
-        return json;
-    }
+    public ES3ListType(Type type) : base(type, ES3TypeMgr.GetOrCreate(type.GetGenericArguments()[0])) { }
 
     protected override object ReadValue(JsonNode node)
     {

@@ -40,14 +40,15 @@ namespace UnityEngine
         }
         internal static List<GameObject> AllObjects() => all.Where(g => !g.destroyed).ToList();
 
-        /// <summary>Host side: finds an object by path "root/child/...", active or not.</summary>
-        public static GameObject FindPath(string path)
+        /// <summary>Host side: finds an object by path "root/child/...", active or not (or active only,
+        /// as GameObject.Find does).</summary>
+        public static GameObject FindPath(string path, bool activeOnly = false)
         {
             var parts = path.Trim('/').Split('/');
-            foreach (var root in AllObjects().Where(g => g.transform.parent == null && g.name == parts[0]))
+            foreach (var root in AllObjects().Where(g => g.transform.parent == null && g.name == parts[0] && (!activeOnly || g.activeInHierarchy)))
             {
                 var t = parts.Length == 1 ? root.transform : root.transform.Find(string.Join("/", parts.Skip(1)));
-                if (t != null) return t.gameObject;
+                if (t != null && (!activeOnly || t.gameObject.activeInHierarchy)) return t.gameObject;
             }
             return null;
         }

@@ -151,17 +151,7 @@ namespace UnityEngine
         /// <summary>Finds an active object by name, or by path "a/b".</summary>
         public static GameObject Find(string name)
         {
-            if (name.Contains('/'))
-            {
-                var parts = name.Trim('/').Split('/');
-                foreach (var go in Engine.AllObjects())
-                    if (go.transform.parent == null && go.name == parts[0] && go.activeInHierarchy)
-                    {
-                        var t = parts.Length == 1 ? go.transform : go.transform.Find(string.Join("/", parts.Skip(1)));
-                        if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                    }
-                return null;
-            }
+            if (name.Contains('/')) return Engine.FindPath(name, true);
             return Engine.AllObjects().FirstOrDefault(go => go.name == name && go.activeInHierarchy);
         }
     }
