@@ -27,6 +27,7 @@ namespace Tests
         public void ReadCsvReadsATableFromResources()
         {
             Fresh.Start();
+            ReadCsv.autoFillBooks = null;
             ReadCsv table = null;
             Engine.Build(() =>
             {
