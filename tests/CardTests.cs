@@ -353,7 +353,7 @@ namespace Tests
             });
             Engine.RealTimePacing = true;
             Time.timeScale = 60;
-            Engine.Run(0.5f);
+            for (int i = 0; i < 50 && EntreScene.WrongTime(); i++) Engine.Run(0.1f);   // the clock check's round trip
             Assert.False(EntreScene.WrongTime());
             var getCard = NewCardMaster().AddComponent<GetCard>();
             Engine.Step();
