@@ -81,13 +81,14 @@ namespace Tests
 
 namespace Tests
 {
-    /// <summary>For the rules' tests: a clean engine and a fresh save folder in this process, frames not paced.</summary>
+    /// <summary>For the rules' tests: a clean engine, the clock not yet verified and a fresh save folder in this process, frames not paced.</summary>
     public static class Fresh
     {
         public static string Start()
         {
             UnityEngine.Engine.Reset();
             UnityEngine.Engine.RealTimePacing = false;
+            Clock(false);
             UnityEngine.Application.persistentDataPath = Example.NewDataFolder();
             return UnityEngine.Application.persistentDataPath;
         }
