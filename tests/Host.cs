@@ -20,12 +20,19 @@ namespace Tests
 
         public Server()
         {
-            int port = FreePort();
-            Url = "http://127.0.0.1:" + port;
-            process = Start("GameServer.dll", port.ToString());
-            for (int i = 0; i < 100; i++)
+            // A port taken between FreePort and the server's start ends the server: start it again on another.
+            for (int attempt = 0; attempt < 3; attempt++)
             {
-                try { new WebClientProbe().Get(Url + "/v1/clock/"); return; } catch { Thread.Sleep(100); }
+                int port = FreePort();
+                Url = "http://127.0.0.1:" + port;
+                process = Start("GameServer.dll", port.ToString());
+                process.BeginOutputReadLine();   // its request log is drained, so the server never blocks on a full pipe
+                process.BeginErrorReadLine();
+                for (int i = 0; i < 300 && !process.HasExited; i++)
+                {
+                    try { new WebClientProbe().Get(Url + "/v1/clock/"); return; } catch { Thread.Sleep(100); }
+                }
+                try { process.Kill(true); } catch { }
             }
         }
 
