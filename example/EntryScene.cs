@@ -1,6 +1,7 @@
 // The host's part: the entry scene, as its scene file would hold it: EntreScene with its children
 // black, noInternet (with its LoadOffLineScene and Quit buttons), guide (with a choice wired to
-// PlayerFinishGuid) and GetDataFromServer, pointed at the server given on the command line.
+// PlayerFinishGuid, faded off with black as befade) and GetDataFromServer, pointed at the server
+// given on the command line.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -27,11 +28,12 @@ namespace Example
             Kit.Button("Quit", noInternet.transform, entre.Quit, "退出");
             noInternet.SetActive(false);
 
-            var guide = Kit.UI("guide", root.transform, 1080, 1920, typeof(Image));
+            var guide = Kit.UI("guide", root.transform, 1080, 1920, typeof(Image), typeof(ImageAutoFade));
             Kit.Button("Choice", guide.transform, entre.PlayerFinishGuid, "选择");
             Kit.Button("Quit", guide.transform, entre.Quit, "退出");
             guide.SetActive(false);
             entre.guide = guide;
+            entre.befade = new[] { guide };
 
             var server = Kit.Obj("GetDataFromServer", root.transform).AddComponent<GetDataFromServer>();
             server.serverUrl = Program.ServerUrl;

@@ -34,7 +34,7 @@ namespace Example
             Kit.Button("ReserveButton", Canvas, () => reserve.SetActive(true), "预约");
             reserve.SetActive(false);
 
-            // New cards: the panel stays active so that ShowNewCard wakes and listens; it hides itself.
+            // New cards: the panel starts closed; CardMaster opens it on new cards, which wakes ShowNewCard to listen.
             var panel = Kit.UI("NewCards", Canvas, 1080, 1920, typeof(Image));
             var frame = Kit.UI("Frame", panel.transform, 600, 900, typeof(Image));
             var star = Kit.UI("Star", null, 50, 50);
@@ -48,6 +48,7 @@ namespace Example
             show.frog = new AudioClip("frog", 0.5f);
             show.amount = Kit.Text("Amount", panel.transform);
             master.GetComponent<CardMaster>().showCardPanel = panel;
+            panel.SetActive(false);
 
             // The card strip, opened from the hill; swipes over it roll the cards.
             var cards = Kit.UI("Cards", Canvas, 1080, 1200, typeof(Image));

@@ -111,9 +111,10 @@ namespace Example
             var sign = sun.GetComponent<SunnyMagic>().sign = Kit.Obj("Sign", sun.transform, typeof(SpriteRenderer));
             sign.SetActive(false);
 
-            // VideoAds keeps the placement of the visitor's ad (HillLetters.cs), whose button asks for it:
-            // the two share one loaded ad.
+            // VideoAds keeps the placement of the visitor's ad (HillLetters.cs): the two share one loaded ad,
+            // and the ads service is set up with it.
             var ads = Kit.Obj("VideoAds", null, typeof(VideoAds)).GetComponent<VideoAds>();
+            UnityEngine.Advertisements.Advertisement.SetUp(ads.myPlacementId);
 
             var nums = Kit.UI("ObjectNums", canvas, 1000, 100);
             foreach (var item in new[] { Objects.Water, Objects.BirdSongs, Objects.Video, Objects.SunLight, Objects.StarLight })

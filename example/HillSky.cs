@@ -144,7 +144,8 @@ namespace Example
                 SoundButton(id, notes.transform, null, id).gameObject.AddComponent<SendNoteToNoteBox>().sayThisWhenClick = id;
             SoundButton("Link", book.transform, null, "官网").gameObject.AddComponent<JumpToUri>().id = "home";
             Kit.Text("Hint", book.transform, "左右滑动翻页").gameObject.AddComponent<InvokeDisable>().seconds = 3;
-            book.transform.Find("Close")?.gameObject.AddComponent<SlidePushButton>();
+            var slideClose = book.transform.Find("Close")?.gameObject.AddComponent<SlidePushButton>();
+            if (slideClose != null) slideClose.slideDirection = SlidePushButton.Direction.down;
             SoundButton("Book", menu.transform, () => book.SetActive(true), "图鉴").gameObject.AddComponent<CloseTheOther>().beCloseWhenClickThis = new[] { pane, menu };
             book.SetActive(false);
             menu.SetActive(false);

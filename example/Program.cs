@@ -56,6 +56,9 @@ namespace Example
                 case "click": Click(arg); break;
                 case "tap": Tap(arg); break;
                 case "swipe": Swipe(arg); break;
+                case "pinch": Pinch(arg); break;
+                case "wheel": Wheel(float.Parse(arg, CultureInfo.InvariantCulture)); break;
+                case "tilt": Tilt(arg); break;
                 case "key": Input.PressKey(arg); Engine.Step(); break;
                 case "show": Show(arg); break;
                 case "quit": return false;
@@ -125,13 +128,57 @@ namespace Example
             }
         }
 
-        /// <summary>Prints whether the object is active and, where it has one, its Text.</summary>
+        /// <summary>Two fingers closing (in) or spreading (out) by half the screen's width over a few frames.</summary>
+        public static void Pinch(string how)
+        {
+            if (how != "in" && how != "out") { Console.WriteLine("pinch in/out"); return; }
+            var centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+            float from = Screen.width / 8f, to = Screen.width * 3 / 8f;
+            if (how == "in") (from, to) = (to, from);
+            const int steps = 6;
+            float last = from;
+            for (int i = 0; i <= steps + 1; i++)
+            {
+                float half = from + (to - from) * Math.Min(i, steps) / steps;
+                var phase = i == 0 ? TouchPhase.Began : i > steps ? TouchPhase.Ended : TouchPhase.Moved;
+                var move = new Vector2(half - last, 0);
+                Input.SetTouches(new Touch { position = centre - new Vector2(half, 0), deltaPosition = -move, phase = phase },
+                                 new Touch { position = centre + new Vector2(half, 0), deltaPosition = move, phase = phase });
+                last = half;
+                Engine.Step();
+            }
+        }
+
+        /// <summary>The mouse wheel turned by N over a few frames (positive zooms in).</summary>
+        public static void Wheel(float amount)
+        {
+            const int steps = 6;
+            for (int i = 0; i < steps; i++)
+            {
+                Input.SetScroll(amount / steps);
+                Engine.Step();
+            }
+        }
+
+        /// <summary>The device tilted by X and Y for half a second, then laid flat again.</summary>
+        public static void Tilt(string xy)
+        {
+            var v = xy.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            Input.acceleration = new Vector3(float.Parse(v[0], CultureInfo.InvariantCulture), float.Parse(v[1], CultureInfo.InvariantCulture), 0);
+            Engine.Run(0.5f);
+            Input.acceleration = Vector3.zero;
+        }
+
+        /// <summary>Prints whether the object is active and, where it has one, its Text (a Camera: its position and size).</summary>
         public static void Show(string path)
         {
             var go = Found(path);
             if (go == null) return;
             var text = go.GetComponent<Text>() ?? go.GetComponentInChildren<Text>(true);
-            Console.WriteLine(path + ": " + (go.activeInHierarchy ? "active" : "inactive") + (text != null ? " text=\"" + text.text.Replace("\n", "\\n") + "\"" : ""));
+            var cam = go.GetComponent<Camera>();
+            var p = go.transform.position;
+            Console.WriteLine(path + ": " + (go.activeInHierarchy ? "active" : "inactive") + (text != null ? " text=\"" + text.text.Replace("\n", "\\n") + "\"" : "") +
+                (cam != null ? string.Format(CultureInfo.InvariantCulture, " position=({0:F2}, {1:F2}, {2:F2}) size={3:F2}", p.x, p.y, p.z, cam.orthographicSize) : ""));
         }
     }
 }

@@ -58,7 +58,7 @@ public class GetDataFromServer : MonoBehaviour
     private bool clockCoro;
     private bool adsCoro;
     private bool annCoro;
-    private bool weaCoro;
+    public bool weaCoro;
     private int messCoro;
     private bool letterCoro;
 
@@ -132,7 +132,7 @@ public class GetDataFromServer : MonoBehaviour
 
         yield return unityWeb.SendWebRequest();
 
-        if (!unityWeb.isNetworkError)
+        if (!unityWeb.isNetworkError && !unityWeb.isHttpError)
         {
             string json = unityWeb.downloadHandler.text;
             if (json[0] == '"')

@@ -210,6 +210,7 @@ public class SeedPanel : ReadCsv
             return;
         WeatherMaster.instance.GoToSunny();
         longerLifeTime = false;
+        ShowSeedPanel();
         DontAllowSow();
         CloseLongerLife();
         Cancel();

@@ -21,6 +21,8 @@ public class SlidePushButton : MonoBehaviour
 
     void Click()
     {
-
+        //只在主要朝此方向滑动、且按钮可见可按时按下
+        if (Mathf.Abs(Slide.distance.y) <= Mathf.Abs(Slide.distance.x)) return;
+        if (isActiveAndEnabled && button.interactable) button.onClick.Invoke();
     }
 }

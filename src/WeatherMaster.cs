@@ -31,7 +31,7 @@ public class WeatherMaster : MonoBehaviour
     bool moringRainbow;
     bool afternoonRainbow;
 
-    void Start()
+    IEnumerator Start()
     {
         if (instance == null) instance = this;
         else Debug.Log("天气多余！！！！！！");
@@ -41,8 +41,15 @@ public class WeatherMaster : MonoBehaviour
         }
         else
         {
+            //等待今日的卡牌与天气
+            int wait = 0;
+            while (GetDataFromServer.sixTreeSpecies == null || (GetDataFromServer.instance != null && GetDataFromServer.instance.weaCoro))
+            {
+                if (++wait > GetDataFromServer.normalWaitFrame + 1) break;
+                yield return null;
+            }
             weatherNumber = GetDataFromServer.sixTreeSpecies;
-            if (weatherNumber == null || weatherNumber.Length != 6) return;
+            if (weatherNumber == null || weatherNumber.Length != 6) yield break;
         }
 
         ES3Settings setting = new ES3Settings(ES3.EncryptionType.AES, "ENCRYPTION_PASSWORD_PLACEHOLDER");

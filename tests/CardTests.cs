@@ -98,8 +98,9 @@ namespace Tests
             Assert.Equal(2, cards.Count);
             Assert.Equal(ES3.Load<List<Tree>>("unlockedTree", S).OrderBy(t => t), SavedCards(data).Select(c => c.my_tree).Distinct().OrderBy(t => t));
 
-            var second = Example.Run(server.Url, data, "wait 1\nquit\n", 2);
+            var second = Example.Run(server.Url, data, "wait 2\nshow Canvas/NewCards\nquit\n", 2);
             Assert.DoesNotContain("新游戏赠卡", second);
+            Assert.Contains("Canvas/NewCards: inactive", second);
             Assert.Equal(cards, SavedCards(data).Select(c => c.my_image_path));
         }
 

@@ -49,6 +49,9 @@ namespace Tests
                 Assert.DoesNotContain("今日天气：", output);
                 Assert.Contains("World/Weather/Cloud0: active", output);
                 Assert.Contains("World/Weather/Rain: inactive", output);
+                // A returning player loads the hill before the day's data is in; the weather waits for it.
+                output = Example.Run("http://127.0.0.1:" + port, data, "wait 3\nshow World/Weather/Cloud0\nquit\n");
+                Assert.Contains("World/Weather/Cloud0: active", output);
             }
             finally { process.Kill(true); }
         }
@@ -56,9 +59,17 @@ namespace Tests
         [Fact]
         public void J27_TappingTheHouseGlidesToItAndOpensTheMenu()
         {
-            var output = Example.Run(server.Url, Example.NewDataFolder(), Enter + "swipe left\ntap World/House\nshow Canvas/HouseMenu\nwait 1\nshow Canvas/HouseMenu\nquit\n", 2);
+            const string cam = "show Main Camera\n";
+            var output = Example.Run(server.Url, Example.NewDataFolder(), Enter + cam + "wheel 3\n" + cam + "pinch in\n" + cam + "pinch out\n" + cam + "tilt 0.5 0\n" + cam +
+                "swipe left\ntap World/House\nshow Canvas/HouseMenu\nwait 1\nshow Canvas/HouseMenu\nquit\n", 2);
             Assert.Contains("Canvas/HouseMenu: inactive", output);
             Assert.Contains("Canvas/HouseMenu: active", output);
+            // The wheel and spreading fingers zoom in, closing fingers zoom out; tilting to the right drifts the view left.
+            var views = System.Text.RegularExpressions.Regex.Matches(output, @"Main Camera: active position=\((\S+), \S+, \S+\) size=(\S+)")
+                .Select(m => (x: float.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), size: float.Parse(m.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture))).ToArray();
+            Assert.Equal(5, views.Length);
+            Assert.True(views[1].size < views[0].size && views[2].size > views[1].size && views[3].size < views[2].size);
+            Assert.True(views[4].x < views[3].x);
         }
 
         [Fact]
@@ -66,13 +77,23 @@ namespace Tests
         {
             var output = Example.Run(server.Url, Example.NewDataFolder(), Enter + "tap World/House\nwait 1\nclick Canvas/HouseMenu/Book\nshow Canvas/HouseMenu\n" +
                 "click Canvas/PlantBook/Buttons/Page1\nswipe left\nshow Canvas/PlantBook/Page2\nswipe left\nshow Canvas/PlantBook/Page2\nswipe right\nshow Canvas/PlantBook/Page1\n" +
-                "click Canvas/PlantBook/Close\ntap World/House\nwait 1\nclick Canvas/HouseMenu/Help\nclick Canvas/Guide/Next\nshow Canvas/Guide/Page2\nshow Canvas/Guide/Next\nquit\n", 2);
+                "swipe down\nshow Canvas/PlantBook\ntap World/House\nwait 1\nclick Canvas/HouseMenu/Help\nclick Canvas/Guide/Next\nshow Canvas/Guide/Page2\nshow Canvas/Guide/Next\nquit\n", 2);
             Assert.Contains("Canvas/HouseMenu: inactive", output);
             Assert.Contains("Canvas/PlantBook/Page2: active", output);
             Assert.DoesNotContain("Canvas/PlantBook/Page2: inactive", output);
             Assert.Contains("Canvas/PlantBook/Page1: active", output);
             Assert.Contains("Canvas/Guide/Page2: active text=\"左右滑动翻页\"", output);
             Assert.Contains("Canvas/Guide/Next: inactive", output);
+            Assert.Contains("Canvas/PlantBook: inactive", output);
+        }
+
+        [Fact]
+        public void ABookPagesSunLightShowsEachTimeThePageOpensByDay()
+        {
+            using var morning = new DeviceClock(10);
+            const string page = "click Canvas/PlantBook/Buttons/Page0\nwait 0.5\nshow Canvas/PlantBook/Page0/Light\n";
+            var output = Example.Run(server.Url, Example.NewDataFolder(), Enter + "click Canvas/PlantBookButton\n" + page + "click Canvas/PlantBook/Flower\n" + page + "quit\n");
+            Assert.Equal(2, output.Split("Canvas/PlantBook/Page0/Light: active").Length - 1);
         }
 
         [Fact]

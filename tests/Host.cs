@@ -107,4 +107,17 @@ namespace Tests
             EntreScene.boardTime = DateTime.Now;
         }
     }
+
+    /// <summary>The device's local hour for this process and the processes it starts.</summary>
+    public sealed class DeviceClock : IDisposable
+    {
+        readonly string tz = Environment.GetEnvironmentVariable("TZ");
+        public DeviceClock(int hour)
+        {
+            int k = ((hour - DateTime.UtcNow.Hour) % 24 + 36) % 24 - 12;
+            Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + (k == 0 ? "" : (k > 0 ? "-" : "+") + Math.Abs(k)));
+            TimeZoneInfo.ClearCachedData();
+        }
+        public void Dispose() { Environment.SetEnvironmentVariable("TZ", tz); TimeZoneInfo.ClearCachedData(); }
+    }
 }

@@ -218,19 +218,6 @@ namespace Tests
             Assert.Equal(new Vector2(90 + 6 * 20, 80 + 10), ((RectTransform)box.transform).sizeDelta); // 3 wide characters count 6
         }
 
-        /// <summary>The device's local hour for this process and the processes it starts.</summary>
-        sealed class DeviceClock : IDisposable
-        {
-            readonly string tz = Environment.GetEnvironmentVariable("TZ");
-            public DeviceClock(int hour)
-            {
-                int k = ((hour - DateTime.UtcNow.Hour) % 24 + 36) % 24 - 12;
-                Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + (k == 0 ? "" : (k > 0 ? "-" : "+") + Math.Abs(k)));
-                TimeZoneInfo.ClearCachedData();
-            }
-            public void Dispose() { Environment.SetEnvironmentVariable("TZ", tz); TimeZoneInfo.ClearCachedData(); }
-        }
-
         /// <summary>The visitor with its dialog, choices and ad, after its Awake (Start runs on the first frame).</summary>
         static MRFsay Visitor(bool online = true)
         {

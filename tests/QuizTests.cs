@@ -117,6 +117,7 @@ namespace Tests
         [Fact]
         public void J16_ItemVideoAndSeedEachLengthenATreesLife()
         {
+            using var night = new DeviceClock(22);   // the visitor is away, and his ad with him
             var data = Data(("all_my_trees", new List<TreeInfo> { Planted(Tree.pyrus, 24 * 5, -3, 3) }),
                 ("all_my_seeds", new Dictionary<Tree, int> { [Tree.pyrus] = 1 }),
                 ("all_my_objects", new Dictionary<Objects, int> { [Objects.Water] = 1, [Objects.Video] = 1 }));
@@ -160,6 +161,17 @@ namespace Tests
             Assert.Equal(1, lights[Objects.SunLight] + lights[Objects.StarLight]);
             bool day = DateTime.Now.Hour >= 6 && DateTime.Now.Hour < 18;
             Assert.Equal(0, lights[day ? Objects.SunLight : Objects.StarLight]);
+        }
+
+        [Fact]
+        public void TheSeedBarComesBackAfterTheSunnyMagic()
+        {
+            using var morning = new DeviceClock(10);
+            var data = Data(("all_my_objects", new Dictionary<Objects, int> { [Objects.SunLight] = 2 }));
+            var output = Example.Run(server.Url, data, Open + "click Canvas/SeedPanel/Seeds/SunLight\ntap World/SunnyMagic\ntap World/SunnyMagic\n" +
+                "click Canvas/SeedPanel/Close\nshow Canvas/SeedPanel\nquit\n");
+            Assert.Equal(1, Load<Dictionary<Objects, int>>(data, "all_my_objects")[Objects.SunLight]);
+            Assert.Contains("Canvas/SeedPanel: inactive", output);
         }
     }
 

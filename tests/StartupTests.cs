@@ -1,4 +1,7 @@
 using System;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -16,9 +19,10 @@ namespace Tests
         public void J1_ClockCheckLoadsHillScene()
         {
             var data = Example.NewDataFolder();
-            var output = Example.Run(server.Url, data, "wait 2\nclick EntreScene/guide/Choice\nwait 4\nshow Canvas\nquit\n");
+            var output = Example.Run(server.Url, data, "wait 2\nclick EntreScene/guide/Choice\nwait 6\nshow Canvas\nshow EntreScene/guide\nquit\n");
             Assert.Contains("检查时间结果为：True", output);
             Assert.Contains("Canvas: active", output);
+            Assert.Contains("EntreScene/guide: inactive", output);
         }
 
         [Fact]
@@ -95,6 +99,32 @@ namespace Tests
             GetDataFromServer.instance.GetCard(DateTime.Now, 3);
             RunUntil(() => GetDataFromServer.treeSpecies[0] != -1);
             Assert.Equal(new[] { -7 }, GetDataFromServer.treeSpecies);
+        }
+
+        [Fact]
+        public void ACardRequestAnsweredByAnHttpErrorPageFailsAndIsAskedAgain()
+        {
+            var url = "http://127.0.0.1:" + Server.FreePort();
+            using var listener = new HttpListener();
+            listener.Prefixes.Add(url + "/");
+            listener.Start();
+            Task.Run(() =>
+            {
+                while (listener.IsListening)
+                {
+                    var c = listener.GetContext();
+                    c.Response.StatusCode = 500;
+                    c.Response.OutputStream.Write(Encoding.UTF8.GetBytes("<html>Internal Server Error</html>"));
+                    c.Response.Close();
+                }
+            });
+            EntryInProcess(url);
+            for (int i = 0; i < 2; i++)
+            {
+                GetDataFromServer.instance.GetCard(DateTime.Now, 3);
+                RunUntil(() => GetDataFromServer.treeSpecies[0] != -1);
+                Assert.Equal(new[] { -7 }, GetDataFromServer.treeSpecies);
+            }
         }
     }
 }

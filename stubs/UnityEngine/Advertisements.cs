@@ -1,7 +1,8 @@
 // Stands in for the Unity Ads SDK (UnityEngine.Advertisements) as src/Unity_AdsBasic.cs,
 // src/VideoAds.cs and src/MRF_AdsLoad.cs use it. No ad network: after Initialize, every placement
-// the game has asked about (IsReady, Show) is ready and listeners hear OnUnityAdsReady; Show plays
-// the ad at once (OnUnityAdsDidStart, then OnUnityAdsDidFinish with Finished). Events raised while
+// the host set up (SetUp, as the service's dashboard holds them) or the game has asked about
+// (IsReady, Show) is ready and listeners hear OnUnityAdsReady; Show plays the ad at once
+// (OnUnityAdsDidStart, then OnUnityAdsDidFinish with Finished). Events raised while
 // listeners are being called (e.g. Initialize from OnUnityAdsDidFinish) wait their turn, so every
 // listener hears one event before any hears the next.
 using System;
@@ -37,6 +38,13 @@ namespace UnityEngine.Advertisements
             initialized = true;
             foreach (string p in placements.ToArray())
                 Raise(l => l.OnUnityAdsReady(p));
+        }
+
+        /// <summary>Host side: the game's placements, which Initialize announces as the real service does.</summary>
+        public static void SetUp(params string[] placementIds)
+        {
+            foreach (string p in placementIds)
+                Ask(p);
         }
 
         public static bool IsReady(string placementId)

@@ -83,20 +83,24 @@ namespace UnityEngine
             Build(build);
         }
 
-        internal static void Refresh(GameObject go)
+        /// <summary>Calls the life cycle of a change of activation; a deactivation by SetActive marks the
+        /// objects it changes until it is done (an activation does not: Awake and OnEnable may hide their object).</summary>
+        internal static void Refresh(GameObject go, bool bySetActive = false)
         {
             if (building > 0 || go.destroyed) return;
-            bool now = go.activeInHierarchy;
-            if (now != go.wasActive)
+            bool now = go.activeInHierarchy, changed = now != go.wasActive;
+            if (changed)
             {
                 go.wasActive = now;
+                go.changing = bySetActive && !now;
                 foreach (var c in go.components.ToList())
                 {
                     if (!go.activeInHierarchy && now) break;
                     if (now) Activate(c); else Deactivate(c);
                 }
             }
-            foreach (var child in go.transform.children.ToList()) Refresh(child.gameObject);
+            foreach (var child in go.transform.children.ToList()) Refresh(child.gameObject, bySetActive);
+            if (changed) go.changing = false;
         }
 
         internal static void Activate(Component c)

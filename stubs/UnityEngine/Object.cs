@@ -58,7 +58,7 @@ namespace UnityEngine
         [NonSerialized] internal List<Component> components = new List<Component>();
         [NonSerialized] internal bool activeSelfFlag = true;
         [NonSerialized] internal bool keepOnLoad;
-        [NonSerialized] internal bool wasActive;
+        [NonSerialized] internal bool wasActive, changing;
         [NonSerialized] internal bool isPrefab;
         public string tag = "Untagged";
         public int layer;
@@ -84,8 +84,10 @@ namespace UnityEngine
         public void SetActive(bool value)
         {
             if (activeSelfFlag == value) return;
+            // As in Unity: an object that a SetActive is deactivating refuses another meanwhile.
+            if (changing) { Debug.LogError("GameObject is already being activated or deactivated."); return; }
             activeSelfFlag = value;
-            Engine.Refresh(this);
+            Engine.Refresh(this, true);
         }
 
         public Component AddComponent(Type type)
