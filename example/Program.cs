@@ -115,15 +115,24 @@ namespace Example
             if (d == Vector2.zero) { Console.WriteLine("swipe left/right/up/down"); return; }
             var start = new Vector2(Screen.width / 2f, Screen.height / 2f);
             float length = Math.Min(Screen.width, Screen.height) / 3f;
-            const int steps = 6;
             Vector2 last = start;
-            for (int i = 0; i <= steps + 1; i++)
+            Gesture((done, phase) =>
             {
-                Vector2 p = start + d * (length * Math.Min(i, steps) / steps);
-                var phase = i == 0 ? TouchPhase.Began : i > steps ? TouchPhase.Ended : TouchPhase.Moved;
+                Vector2 p = start + d * (length * done);
                 Input.SetTouches(new Touch { position = p, deltaPosition = p - last, phase = phase });
                 Input.SetMouseButton(0, phase != TouchPhase.Ended, p);
                 last = p;
+            });
+        }
+
+        /// <summary>A touch gesture's frames: it begins, moves a sixth of its way a frame, then ends; each
+        /// frame is given the share of the way done and the phase.</summary>
+        static void Gesture(Action<float, TouchPhase> frame)
+        {
+            const int steps = 6;
+            for (int i = 0; i <= steps + 1; i++)
+            {
+                frame((float)Math.Min(i, steps) / steps, i == 0 ? TouchPhase.Began : i > steps ? TouchPhase.Ended : TouchPhase.Moved);
                 Engine.Step();
             }
         }
@@ -135,18 +144,15 @@ namespace Example
             var centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
             float from = Screen.width / 8f, to = Screen.width * 3 / 8f;
             if (how == "in") (from, to) = (to, from);
-            const int steps = 6;
             float last = from;
-            for (int i = 0; i <= steps + 1; i++)
+            Gesture((done, phase) =>
             {
-                float half = from + (to - from) * Math.Min(i, steps) / steps;
-                var phase = i == 0 ? TouchPhase.Began : i > steps ? TouchPhase.Ended : TouchPhase.Moved;
+                float half = from + (to - from) * done;
                 var move = new Vector2(half - last, 0);
                 Input.SetTouches(new Touch { position = centre - new Vector2(half, 0), deltaPosition = -move, phase = phase },
                                  new Touch { position = centre + new Vector2(half, 0), deltaPosition = move, phase = phase });
                 last = half;
-                Engine.Step();
-            }
+            });
         }
 
         /// <summary>The mouse wheel turned by N over a few frames (positive zooms in).</summary>

@@ -7,7 +7,6 @@ using System.Net.Http;
 using System.Reflection;
 using System.Text;
 using System.Text.Json.Nodes;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -274,29 +273,11 @@ namespace Tests
         }
 
         /// <summary>A server of hour cards only, answering each hour with the given id.</summary>
-        static HttpListener HourCardsServer(Func<int, int> idOfHour, out string url)
+        static HttpListener HourCardsServer(Func<int, int> idOfHour, out string url) => Server.Listen(c =>
         {
-            url = "http://127.0.0.1:" + Server.FreePort();
-            var listener = new HttpListener();
-            listener.Prefixes.Add(url + "/");
-            listener.Start();
-            new Thread(() =>
-            {
-                try
-                {
-                    while (true)
-                    {
-                        var c = listener.GetContext();
-                        var ids = JsonNode.Parse(new StreamReader(c.Request.InputStream).ReadToEnd())["Time"].AsArray().Select(e => idOfHour((int)e["Hour"]));
-                        var bytes = Encoding.UTF8.GetBytes("{\"IDs\":[" + string.Join(",", ids) + "]}");
-                        c.Response.OutputStream.Write(bytes);
-                        c.Response.Close();
-                    }
-                }
-                catch (Exception) { }
-            }) { IsBackground = true }.Start();
-            return listener;
-        }
+            var ids = JsonNode.Parse(new StreamReader(c.Request.InputStream).ReadToEnd())["Time"].AsArray().Select(e => idOfHour((int)e["Hour"]));
+            c.Response.OutputStream.Write(Encoding.UTF8.GetBytes("{\"IDs\":[" + string.Join(",", ids) + "]}"));
+        }, out url);
 
         [Fact]
         public void ServerAnswersMinus99AndPastValidIndexMaxGiveNoCard()

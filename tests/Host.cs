@@ -45,6 +45,29 @@ namespace Tests
             return port;
         }
 
+        /// <summary>A small HTTP server of a test's own on a free port of 127.0.0.1, giving each request the answer.</summary>
+        public static HttpListener Listen(Action<HttpListenerContext> answer, out string url)
+        {
+            url = "http://127.0.0.1:" + FreePort();
+            var listener = new HttpListener();
+            listener.Prefixes.Add(url + "/");
+            listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var c = listener.GetContext();
+                        answer(c);
+                        c.Response.Close();
+                    }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true }.Start();
+            return listener;
+        }
+
         internal static Process Start(string dll, string args)
         {
             var info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, dll) + "\" " + args)

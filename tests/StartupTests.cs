@@ -1,7 +1,5 @@
 using System;
-using System.Net;
 using System.Text;
-using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -104,20 +102,11 @@ namespace Tests
         [Fact]
         public void ACardRequestAnsweredByAnHttpErrorPageFailsAndIsAskedAgain()
         {
-            var url = "http://127.0.0.1:" + Server.FreePort();
-            using var listener = new HttpListener();
-            listener.Prefixes.Add(url + "/");
-            listener.Start();
-            Task.Run(() =>
+            using var listener = Server.Listen(c =>
             {
-                while (listener.IsListening)
-                {
-                    var c = listener.GetContext();
-                    c.Response.StatusCode = 500;
-                    c.Response.OutputStream.Write(Encoding.UTF8.GetBytes("<html>Internal Server Error</html>"));
-                    c.Response.Close();
-                }
-            });
+                c.Response.StatusCode = 500;
+                c.Response.OutputStream.Write(Encoding.UTF8.GetBytes("<html>Internal Server Error</html>"));
+            }, out var url);
             EntryInProcess(url);
             for (int i = 0; i < 2; i++)
             {
