@@ -55,16 +55,12 @@ namespace Example
             panel.AddComponent<WakeHidden>();
         }
 
-        /// <summary>A choice picture with its right and wrong marks, which close again after the quiz.</summary>
+        /// <summary>A choice picture with its right and wrong marks.</summary>
         static Image Choice(string name, Transform parent)
         {
             var b = Kit.Button(name, parent);
             foreach (var mark in new[] { "right", "wrong" })
-            {
-                var m = Kit.UI(mark, b.transform, 80, 80, typeof(Image), typeof(InvokeDisable));
-                m.GetComponent<InvokeDisable>().seconds = 1.5f;
-                m.SetActive(false);
-            }
+                Kit.UI(mark, b.transform, 80, 80, typeof(Image)).SetActive(false);
             return b.GetComponent<Image>();
         }
 
@@ -74,15 +70,15 @@ namespace Example
         {
             foreach (var layer in SortingLayer.layers.Skip(1)) Kit.Obj(layer.name, world);
             // Three strips of earth, far (Tree1) to near (Tree3), and a root on the middle one, made
-            // after the earth so that its trigger comes second and blocks sowing.
+            // first so that its trigger comes before the earth's.
             var ground = Kit.Obj("Ground", world).transform;
+            Kit.Sprite("Root", ground, new Vector3(-1, -3.3f, 0), false, 0.8f, 0.8f).tag = "Root";
             for (int i = 1; i <= 3; i++)
             {
                 var earth = Kit.Sprite("Earth" + i, ground, new Vector3(-3, -0.7f - 1.3f * i, 0), false, 6, 1.2f);
                 earth.tag = "Earth";
                 earth.GetComponent<SpriteRenderer>().sortingLayerName = "Tree" + i;
             }
-            Kit.Sprite("Root", ground, new Vector3(-1, -3.3f, 0), false, 0.8f, 0.8f).tag = "Root";
 
             var pop = Bubble(Vector3.zero);
             Engine.MakePrefab(pop);

@@ -152,10 +152,11 @@ public class CardMaster: MonoBehaviour
             all_my_cards.Remove(_card);
             ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "YOUR_ENCRYPTION_PASSWORD");
             ES3.Save<List<Card>>("all_my_cards", all_my_cards, settings);
-            // After a removal, the path counts and different_cards are rebuilt from all_my_cards,
-            // but my_different_cards keeps its entries.
+            // After a removal, the path counts and both lists of distinct cards are rebuilt from
+            // all_my_cards.
             sameCards.Clear();
             different_cards.Clear();
+            my_different_cards.Clear();
             CheckSameCard(all_my_cards);
 
         }

@@ -287,8 +287,8 @@ public class GetCard : MonoBehaviour
                                     break;
                                 }
                             }
-                            HourToCard(Array.IndexOf(wait_to_be_got.reserved_hours, hour));
                             waitingCard = true;
+                            HourToCard(Array.IndexOf(wait_to_be_got.reserved_hours, hour));
                             break;
 
                         }
@@ -462,9 +462,9 @@ public class GetCard : MonoBehaviour
                     if (tree > 0 && tree <= validIndexMax)
                     {
                         Debug.Log("领取旧卡片一张：" + record.my_date.ToShortDateString() + " " + hour);
-                        // Reference equality: only the same object as wait_to_be_got gets its slot
-                        // closed, so the automatic check does not ask again for it.
-                        if (record == wait_to_be_got)
+                        // The records here are copies: the one dated as wait_to_be_got gets its slot
+                        // closed there, so the automatic check does not ask again for it.
+                        if (record.my_date == wait_to_be_got.my_date)
                         {
                             wait_to_be_got.reserved_hours[hourIndex] = -886;
                         }

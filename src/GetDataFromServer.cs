@@ -105,9 +105,9 @@ public class GetDataFromServer : MonoBehaviour
                 string json = webRequest.downloadHandler.text;
                 Debug.Log(pages[page] + ":\n从网络收到: " + json);
 
-                // A body starting with a quote is a JSON string and not an object, and it is
-                // treated as a server error. An empty body would throw here.
-                if (json[0] == '"')
+                // An empty body, or one starting with a quote (a JSON string and not an object),
+                // is treated as a server error.
+                if (json == "" || json[0] == '"')
                 {
                     dataState(State.error);
                 }
@@ -135,7 +135,7 @@ public class GetDataFromServer : MonoBehaviour
         if (!unityWeb.isNetworkError && !unityWeb.isHttpError)
         {
             string json = unityWeb.downloadHandler.text;
-            if (json[0] == '"')
+            if (json == "" || json[0] == '"')
             {
                 dataState(State.error);
             }
@@ -153,6 +153,7 @@ public class GetDataFromServer : MonoBehaviour
             Debug.Log("Http 请求失败");
             Debug.Log(unityWeb.error);
         }
+        unityWeb.Dispose();
     }
 
     public void GetCard (System.DateTime date, params int[] hours)
@@ -282,7 +283,8 @@ public class GetDataFromServer : MonoBehaviour
                 }
                 else if (dataState == State.error)
                 {
-                    // Ends without clearing sixCoro, so after an error later calls do nothing.
+                    // Ends at the first error; a later call may try again.
+                    sixCoro = false;
                     yield break;
                 }
 

@@ -38,8 +38,8 @@ public class HourButton : MonoBehaviour
 
         image.color = yellow;
         Call_RefreshReserveHour += RefreshReserveHour;
-        // today_date is static, so only the first button to start loads the saved data; the others
-        // reuse it.
+        // today_date is static, so only the first button to start in a scene loads the saved data;
+        // the others reuse it.
         if (today_date == "")//首次load，做数据同步
         {
             ES3Settings cardSetting = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
@@ -92,6 +92,11 @@ public class HourButton : MonoBehaviour
     void OnDestroy()
     {
         Call_RefreshReserveHour -= RefreshReserveHour;
+        // 场景卸载后，下次载入的按钮重新读取存档
+        today_date = "";
+        blueCount = 0;
+        today_reserve = new CardRecord(DateTime.Now, new[] { -1, -2, -3 });
+        today_reserve_copy = new CardRecord(DateTime.Now, new[] { -1, -2, -3 });
     }
     void RefreshInvoke()
     {

@@ -7,7 +7,7 @@ public class NotYetReserveSigh : MonoBehaviour
 {
     private void OnEnable()
     {
-        ES3Settings set = new ES3Settings(ES3.EncryptionType.Aes, "YOUR_SAVE_ENCRYPTION_PASSWORD");
+        ES3Settings set = new ES3Settings(ES3.EncryptionType.AES, "YOUR_SAVE_ENCRYPTION_PASSWORD");
         if (ES3.KeyExists("today_reserve", set))
         {
             CardRecord record = ES3.Load<CardRecord>("today_reserve", set);

@@ -79,9 +79,8 @@ public class ObjectsMaster : MonoBehaviour
             if (value <= 0) return;
             if (obj == Objects.BirdSongs)
             {
-                // BirdSongs are spent fifty at a time; the count is only checked to be above zero,
-                // so it can go negative, e.g. 30 becomes -20.
-                all_my_objects[obj] -= 50;
+                // BirdSongs are spent fifty at a time, and never below zero, e.g. 30 becomes 0.
+                all_my_objects[obj] = Mathf.Max(0, value - 50);
             }
             else
             {

@@ -19,6 +19,7 @@ public class PlantTree : MonoBehaviour
     public Tree species;
     public bool allowPlant;
     private bool plant;
+    private bool onRoot;
 
     public delegate void Dele();
     public static event Dele PlantASeed;
@@ -52,6 +53,7 @@ public class PlantTree : MonoBehaviour
     }
     void OnDisable()
     {
+        onRoot = false;
     }
     void Check()
     { 
@@ -74,10 +76,11 @@ public class PlantTree : MonoBehaviour
             // farther ground draw behind nearer ones.
             layer = SortingLayer.GetLayerValueFromID(collision.GetComponent<SpriteRenderer>().sortingLayerID);
             sprite.sortingLayerID = collision.GetComponent<SpriteRenderer>().sortingLayerID;
-            allowPlant = true;
+            allowPlant = !onRoot;
         }
         else if (collision.CompareTag("Root"))
         {
+            onRoot = true;
             allowPlant = false;
         }
     }
@@ -87,14 +90,18 @@ public class PlantTree : MonoBehaviour
         {
             allowPlant = false;
         }
+        else if (collision.CompareTag("Root"))
+        {
+            onRoot = false;
+        }
     }
     private void OnTriggerStay2D(Collider2D collision)
     {
         if (collision.CompareTag("Earth"))
         {
-            allowPlant = true;
+            allowPlant = !onRoot;
         }
-        // Root is checked after Earth, so touching both at once blocks planting.
+        // Touching a Root and Earth at once blocks planting, whichever is reported first.
         if (collision.CompareTag("Root"))
             allowPlant = false;
     }

@@ -52,6 +52,10 @@ public class QA : ReadCsv
     void OnEnable()
     {
         used = false;
+        right1.SetActive(false);
+        right2.SetActive(false);
+        wrong1.SetActive(false);
+        wrong2.SetActive(false);
         ShowCard.instance.allowUpdate = false;
     }
     void OnDisable()

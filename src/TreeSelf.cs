@@ -190,7 +190,7 @@ public class TreeSelf : MonoBehaviour
             spriteR.color = Color.white;
         }
 
-        ES3Settings set = new ES3Settings(ES3.EncryptionType.Aes, "YOUR_SAVE_ENCRYPTION_PASSWORD");
+        ES3Settings set = new ES3Settings(ES3.EncryptionType.AES, "YOUR_SAVE_ENCRYPTION_PASSWORD");
         ES3.Save("all_my_trees", TreeMaster.all_my_trees, set);
     }
 
@@ -366,7 +366,7 @@ public class TreeSelf : MonoBehaviour
         {
             TreeMaster.all_my_trees.Remove(me);
         }
-        ES3Settings set = new ES3Settings(ES3.EncryptionType.Aes, "YOUR_SAVE_ENCRYPTION_PASSWORD");
+        ES3Settings set = new ES3Settings(ES3.EncryptionType.AES, "YOUR_SAVE_ENCRYPTION_PASSWORD");
         ES3.Save("all_my_trees", TreeMaster.all_my_trees, set);
         Destroy(gameObject, 1);
     }

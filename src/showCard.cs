@@ -292,8 +292,8 @@ public class ShowCard : MonoBehaviour
             cardRight[i].enabled = true;
         }
 
-        // Near the end the lowest-numbered right images are hidden: all three on the last card,
-        // [0] and [1] one before it, [0] two before it.
+        // Near the end the farthest right images are hidden: all three on the last card,
+        // [1] and [2] one before it, [2] two before it.
         if (cardIndexNow == maxLength - 1)
         {
             for (int i = 0; i < 3; i++)
@@ -302,7 +302,7 @@ public class ShowCard : MonoBehaviour
             }
         }else if (cardIndexNow == maxLength - 2)
         {
-            for (int i = 0; i < 2; i++)
+            for (int i = 1; i < 3; i++)
             {
                 cardRight[i].enabled = false;
             }
@@ -310,7 +310,7 @@ public class ShowCard : MonoBehaviour
         }
         else if (cardIndexNow == maxLength - 3)
         {
-            cardRight[0].enabled = false;
+            cardRight[2].enabled = false;
         }
         else
         {

@@ -263,6 +263,7 @@ namespace Tests
             var gone = CardMaster.all_my_cards[1];
             master.DeleteCard(gone);
             Assert.Equal(5, CardMaster.sameCards.Values.Sum());
+            Assert.Equal(CardMaster.sameCards.Count, CardMaster.my_different_cards.Count);
             var kept = CardMaster.all_my_cards.Select(c => c.my_image_path).ToList();
 
             Engine.Reset();
@@ -339,11 +340,14 @@ namespace Tests
             Assert.False(EntreScene.WrongTime());
             var getCard = NewCardMaster().AddComponent<GetCard>();
             Engine.Step();
-            // Yesterday's record, as StartGetCards would have set it, with the hour now running still open.
+            // Yesterday's record, as StartGetCards would have set it, with the hour now running still open
+            // in every slot: the first check grants it, the next ones find it received and close their slot.
             var yesterday = ChinaNow.AddDays(-1);
-            Static(typeof(GetCard), "wait_to_be_got").SetValue(null, new CardRecord(yesterday, ChinaNow.Hour, -2, -3));
+            var record = new CardRecord(yesterday, ChinaNow.Hour, ChinaNow.Hour, ChinaNow.Hour);
+            Static(typeof(GetCard), "wait_to_be_got").SetValue(null, record);
             typeof(GetCard).GetField("today_need_get_cards", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(getCard, true);
-            Engine.Run(2.5f);   // 150 s: two minute checks
+            Engine.Run(4f);   // 240 s: four minute checks
+            Assert.Equal(new[] { -886, -886, -886 }, record.reserved_hours);
             Assert.Equal(new[] { (Tree)ServerTrees(ChinaNow.Hour, yesterday)[0] }, SavedCards(data).Select(c => c.my_tree));
             Assert.Equal(ChinaNow.Hour, ES3.Load<List<CardRecord>>("all_got_cards", S).Single().reserved_hours[0]);
         }
@@ -402,7 +406,9 @@ namespace Tests
             Engine.Run(1);
             Assert.True(Math.Abs(Math.IEEERemainder(strip.transform.localRotation.eulerAngles.z, 360)) < 0.01);
 
-            for (int i = 0; i < 4; i++) strip.NextCard(true);
+            for (int i = 0; i < 3; i++) strip.NextCard(true);
+            Assert.Equal(new[] { true, false, false }, Shown(strip.cardRight));   // one card left to the right
+            strip.NextCard(true);
             Assert.Equal("pyrus03", img.sprite.name);
             Assert.Equal(new[] { false, false, false }, Shown(strip.cardRight));
             observe.SetActive(true);

@@ -50,13 +50,14 @@ namespace Tests
             var data = Data(("all_my_cards", new List<Card> { new Card(Season.spring, Tree.amygdalus, 2), new Card(Season.spring, Tree.amygdalus, 1) }),
                 ("all_my_seeds", new Dictionary<Tree, int>()));
             var quiz = "click Canvas/Cards/Card\nshow Canvas/Cards/QA/Question\nclick Canvas/Cards/QA/Choice1\nclick Canvas/Cards/QA/Choice2\nwait 1.5\n";
-            var output = Example.Run(server.Url, data, "wait 1.5\nclick Canvas/CardsButton\n" + quiz + "show Canvas/RightTip\n" + quiz + "show Canvas/WrongTip\nshow Canvas/Cards/QA\nshow Canvas/ObjectNums/Water\nquit\n");
+            var output = Example.Run(server.Url, data, "wait 1.5\nclick Canvas/CardsButton\n" + quiz + "show Canvas/RightTip\n" + quiz.Replace("Question", "Choice1/right") + "show Canvas/WrongTip\nshow Canvas/Cards/QA\nshow Canvas/ObjectNums/Water\nquit\n");
             Assert.Matches("Canvas/Cards/QA/Question: active text=\".+是哪一张？\"", output);
             Assert.Equal(1, Count(output, "正确！"));
             Assert.Equal(1, Count(output, "错误！"));
             Assert.True(output.IndexOf("正确！") < output.IndexOf("错误！"));
             Assert.Contains("Canvas/RightTip: active text=\"(≧∇≦)ﾉ 答对啦！\\n获得「桃树」的种子！\"", output);
             Assert.Contains("Canvas/WrongTip: active", output);
+            Assert.Contains("Canvas/Cards/QA/Choice1/right: inactive", output);   // the last quiz's mark is gone
             Assert.Contains("Canvas/Cards/QA: inactive", output);
             Assert.Contains("Canvas/ObjectNums/Water: active text=\"1\"", output);
             Assert.Empty(Load<List<Card>>(data, "all_my_cards"));
@@ -247,6 +248,8 @@ namespace Tests
             master.RemoveObject(Objects.BirdSongs);
             var saved = ES3.Load<Dictionary<Objects, int>>("all_my_objects", new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER"));
             Assert.Equal((5, 10), (saved[Objects.Video], saved[Objects.BirdSongs]));
+            master.RemoveObject(Objects.BirdSongs);
+            Assert.Equal(0, ObjectsMaster.all_my_objects[Objects.BirdSongs]);
         }
 
         [Fact]
