@@ -44,14 +44,14 @@ public class MusicMaster : MonoBehaviour
         // The pitch is varied by up to 5% so repeated plays sound slightly different.
         musicSource.pitch = Random.Range(0.95f, 1.05f);
         float speed = 1 / (float)fadeInSeconds;
-        int seconds = 0;
-        // This loop counts frames, not seconds: it runs fadeInSeconds * 60 frames, adding
-        // deltaTime / fadeInSeconds to the volume each frame.
-        while (seconds < fadeInSeconds * 60)
+        float seconds = 0;
+        // This loop counts seconds, whatever the frame rate, adding deltaTime / fadeInSeconds to
+        // the volume each frame.
+        while (seconds < fadeInSeconds)
         {
             musicSource.volume += speed * Time.deltaTime;
             yield return null;
-            seconds++;
+            seconds += Time.deltaTime;
         }
 
         // Waits out the part of the clip between the fade-in and the fade-out.
@@ -59,11 +59,11 @@ public class MusicMaster : MonoBehaviour
 
         speed = 1 / (float)fadeOutSeconds;
         seconds = 0;
-        while (seconds < fadeOutSeconds * 60)
+        while (seconds < fadeOutSeconds)
         {
             musicSource.volume -= speed * Time.deltaTime;
             yield return null;
-            seconds++;
+            seconds += Time.deltaTime;
         }
         musicSource.volume = 0;
         musicSource.Stop();

@@ -64,6 +64,7 @@ public class NightTeinte : MonoBehaviour
         {
             GetComponent<AutoFade>().ResetOriginColor(sprite.color);
             StopAllCoroutines();
+            fi = fadeout = false;
         }
     }
 

@@ -580,6 +580,17 @@ namespace Tests
             TimeOnHill.day = false;
             Engine.Run(1);
             Assert.False(bg.Bird.isPlaying);
+
+            // At 120 frames a second the fades still take their seconds: full volume, down only at the clip's end.
+            Time.timeScale = 0.5f;
+            music.StopAllCoroutines(); music.musicSource.Stop();
+            music.night = new AudioClip("night", 20);
+            music.StartCoroutine("PlayBGM");
+            while (!music.musicSource.isPlaying) Engine.Step();
+            Engine.Run(10.5f);
+            Assert.Equal(1f, music.musicSource.volume, 2);
+            Engine.Run(27);
+            Assert.True(music.musicSource.isPlaying && music.musicSource.volume > 0);
         }
 
         [Fact]
@@ -657,10 +668,11 @@ namespace Tests
         {
             Fresh.Start();
             TimeOnHill.day = false; TimeOnHill.sunRiseOrSeting = false;
-            SpriteRenderer hill = null; GameObject sun = null, star = null;
+            SpriteRenderer hill = null, cloud = null; GameObject sun = null, star = null;
             Engine.Build(() =>
             {
                 hill = new GameObject("Hill", typeof(SpriteRenderer), typeof(NightTeinte)).GetComponent<SpriteRenderer>();
+                cloud = new GameObject("Cloud", typeof(SpriteRenderer), typeof(AutoFade), typeof(NightTeinte)).GetComponent<SpriteRenderer>();
                 sun = new GameObject("Sun", typeof(Image), typeof(ImageAutoFade), typeof(LightInBottle));
                 star = new GameObject("Star", typeof(Image), typeof(ImageAutoFade));
                 star.AddComponent<LightInBottle>().sun = false;
@@ -675,10 +687,13 @@ namespace Tests
             TimeOnHill.day = true;
             var raise = typeof(TimeOnHill).GetField("SunRise", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
             ((TimeOnHill.Dele)raise.GetValue(null))();
+            // Clouds going away stop the cloud's waiting fade; the next sunrise fades it all the same.
+            WeatherMaster.CloudsGoAway();
+            ((TimeOnHill.Dele)raise.GetValue(null))();
             Engine.Run(16);
             Assert.Equal(new Color(0.6f, 0.6f, 0.6f, 1), hill.color);
             Engine.Run(30);
-            Assert.True(hill.color.r > 0.999f && hill.color.b > 0.999f && hill.color.a == 1);
+            Assert.True(hill.color.r > 0.999f && hill.color.b > 0.999f && hill.color.a == 1 && cloud.color.r > 0.999f);
         }
     }
 }
