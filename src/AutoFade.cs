@@ -80,6 +80,7 @@ public class AutoFade : MonoBehaviour
 
     IEnumerator FadeIn()
     {
+        fadein = true;
         Set_beFade_color(transColor);
         yield return new WaitForSecondsRealtime(0.1f);
 
@@ -92,7 +93,6 @@ public class AutoFade : MonoBehaviour
             yield return new WaitForSecondsRealtime(beforeWaitForSeconds);
         }
 
-        fadein = true;
         float t =0;
         // Number of steps: at fadeSpeed 2, that is 30 steps of 0.04 alpha each, about 0.6 seconds;
         // alpha stops rising once it reaches originA.

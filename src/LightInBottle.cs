@@ -9,9 +9,11 @@ public class LightInBottle : MonoBehaviour
     public bool sun = true;
     bool on = true;
     ImageAutoFade imageAutoFade;
+    float fadeSpeed;
     private void Awake()
     {
         imageAutoFade = GetComponent<ImageAutoFade>();
+        fadeSpeed = imageAutoFade.fadeSpeed;
         SunRiseSetPrepare();
         Check();
     }
@@ -23,9 +25,10 @@ public class LightInBottle : MonoBehaviour
             imageAutoFade.appearAtOnce = false;
             // While the sun is rising or setting the fade runs at a tenth of its speed for two
             // seconds, then AppearAtOnce restores the instant switch.
-            imageAutoFade.fadeSpeed = imageAutoFade.fadeSpeed * 0.1f;
+            imageAutoFade.fadeSpeed = fadeSpeed * 0.1f;
             Invoke(nameof(AppearAtOnce), 2);
         }
+        else imageAutoFade.fadeSpeed = fadeSpeed;
     }
 
     void AppearAtOnce()

@@ -50,6 +50,8 @@ public class PinchForCamera : MonoBehaviour
 
             // Spreading the fingers by 100 pixels shrinks orthographicSize by 1, which zooms in.
             zoom(difference * .01f);
+            // A drag that goes on after the pinch starts from the point now under the finger.
+            touchStart = Camera.main.ScreenToWorldPoint(Input.mousePosition);
         }
         else if (Input.GetMouseButton(0))
         {

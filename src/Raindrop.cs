@@ -27,12 +27,12 @@ public class Raindrop : MonoBehaviour
         Position();
         a = Random.Range(9f, 15f);
 
-        if (my_ripples == null) CreatRibbles();
+        if (my_ripples == null || my_ripples[0] == null) CreatRibbles();
     }
 
     void CreatRibbles()
     {
-        if (my_ripples != null) return;
+        if (my_ripples != null && my_ripples[0] != null) return;
         my_ripples = new GameObject[20];
         for (int i = 0; i < my_ripples.Length; i++)
         {

@@ -19,6 +19,11 @@ public class SlidePushButton : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        Slide.SlideDown -= Click;
+    }
+
     void Click()
     {
         //只在主要朝此方向滑动、且按钮可见可按时按下
