@@ -23,8 +23,8 @@ public class MRF_AdsLoad : Unity_AdsBasic
 
     protected override void WhenFinish()
     {
-        // A finish from another component's ad uses up the loaded ad, so only the ready flag is
-        // cleared.
+        // A finish from another component's ad of this placement uses up the loaded ad, so only the
+        // ready flag is cleared.
         if (!useMe)
         {
             mrfsay. adsLoaded = false;

@@ -204,7 +204,8 @@ public class MRFsay : ReadCsv
                     return;
 
                 }
-                // Saves zeros, but the static todayAdsCount in memory is not reset here.
+                // A new day's counts start at zero, in memory and in the save.
+                todayAdsCount = 0;
                 ES3.Save("todayAdsCount", 0, settings);
                 ES3.Save("todayVideoCount", 0, settings);
                 mrfComeDate = DateTime.Now.ToShortDateString() + ";1";

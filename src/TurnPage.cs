@@ -40,7 +40,8 @@ public class TurnPage : MonoBehaviour
     //有必要的情况下检查
     public void CheckPage()
     {
-        // Repaginates only when the text changed. currentPage is kept across changes.
+        // Repaginates only when the text changed. currentPage is kept across changes, held to the
+        // last page of a shorter text.
         if (lastText != wholeText)
         {
             CurrentContent(wholeText);
@@ -60,6 +61,7 @@ public class TurnPage : MonoBehaviour
         }
         //复原当前text的内容到整体内容，这样即使切换界面中途切换多一页文本的CanvaUpdate可能缺少部分文本
         SeperateToPage(allText);
+        currentPage = Mathf.Clamp(currentPage, 0, pageContents.Count - 1);
         text.text = pageContents[currentPage];
 
         lastText = wholeText;

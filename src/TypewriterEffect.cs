@@ -112,6 +112,10 @@ public class TypewriterEffect : MonoBehaviour
             if (words=="")
             {
                 Debug.Log("打字机无内容");
+                // An empty page counts as typed, so the next click turns it.
+                OnFinish();
+                if (pageIndex == page.Length - 1)
+                    waitFinishClick = true;
                 return;
             }
             timer += Time.deltaTime;

@@ -3,8 +3,8 @@ using UnityEngine.UI;
 using UnityEngine.Advertisements;
 
 /// <summary>
-/// Shared Unity Ads listener. Every subclass is registered as a listener, so each one receives
-/// every placement's result.
+/// Shared Unity Ads listener. Every subclass is registered as a listener until it is destroyed, and
+/// each one reacts to its own placement's start and result only.
 /// </summary>
 public class Unity_AdsBasic : MonoBehaviour, IUnityAdsListener
 {
@@ -31,6 +31,11 @@ public class Unity_AdsBasic : MonoBehaviour, IUnityAdsListener
         Advertisement.AddListener(this);
         // Calls Initialize once the listener is set, so the first ready event is not missed.
         CreateAndLoadRewardedAd();
+    }
+
+    private void OnDestroy()
+    {
+        Advertisement.RemoveListener(this);
     }
 
     public virtual void CreateAndLoadRewardedAd()
@@ -74,6 +79,7 @@ public class Unity_AdsBasic : MonoBehaviour, IUnityAdsListener
     // Implement IUnityAdsListener interface methods:
     public void OnUnityAdsDidFinish(string placementId, ShowResult showResult)
     {
+        if (placementId != myPlacementId) return;
         // Define conditional logic for each ad completion status:
         if (showResult == ShowResult.Finished)
         {
@@ -103,7 +109,8 @@ public class Unity_AdsBasic : MonoBehaviour, IUnityAdsListener
         {
 
             Debug.LogWarning("广告The ad did not finish due to an error.");
-            // After 5 failed shows, this stops reinitializing and no longer reports the failure.
+            // After 5 failed shows and errors in all, this stops reinitializing and no longer reports
+            // the failure.
             reloadCount++;
             if (reloadCount > 5)
             {
@@ -140,7 +147,8 @@ public class Unity_AdsBasic : MonoBehaviour, IUnityAdsListener
     }
     public void OnUnityAdsDidError(string message)
     {
-        // Shares reloadCount with show failures, so errors stop being handled after 11 failures.
+        // Counted with show failures; after 10 in all, errors are no longer handled.
+        reloadCount++;
         if (reloadCount > 10)
         {
             return;
@@ -167,6 +175,7 @@ public class Unity_AdsBasic : MonoBehaviour, IUnityAdsListener
 
     public void OnUnityAdsDidStart(string placementId)
     {
+        if (placementId != myPlacementId) return;
         WhenAdsOpen();
     }
 

@@ -52,6 +52,15 @@ namespace Tests
             Assert.StartsWith("10,", File.ReadAllLines(Path.Combine(data, "test1.csv"))[1]);
             output = Example.Run(server.Url, data, "wait 0.7\nclick Canvas/BookButton\nwait 0.1\nshow Canvas/LetterBook/Page\nquit\n", 30);
             Assert.Contains("你好！我是住在河对岸的邮差。\\n从今天起", output);
+            // An empty page ("$$") is turned like any other.
+            Fresh.Start();
+            Online();
+            Engine.Build(() => { Canvas(); Hill.Letters(Kit.Obj("NewLettre", null, typeof(NewLettre)).GetComponent<NewLettre>(), Hill.Sounds(Kit.Obj("SoundMaster", null, typeof(SoundMaster)).GetComponent<SoundMaster>())); });
+            Engine.Step();
+            NewLettre.instance.SaveOneLettre("11", "甲$$乙");
+            NewLettre.instance.letterButton.onClick.Invoke();
+            for (int i = 0; i < 3; i++) { Input.SetMouseButton(0, true, Vector3.zero); Engine.Step(); Input.SetMouseButton(0, false, Vector3.zero); Engine.Run(0.5f); }
+            Assert.Equal("乙", Kit.Find("Canvas/Letter/Text").GetComponent<Text>().text);
         }
 
         [Fact]
@@ -67,6 +76,16 @@ namespace Tests
             Assert.DoesNotContain("第10行", pages[0]);
             Assert.StartsWith("Canvas/LetterBook/Page: active text=\"第10行", pages[1]);
             Assert.Equal(pages[0], pages[2]);
+            // On a later page, a shorter text shows its last page.
+            Fresh.Start();
+            TurnPage book = null;
+            Engine.Build(() => book = Kit.Text("Page", Canvas(), "", 600, 360).gameObject.AddComponent<TurnPage>());
+            book.wholeText = string.Join("\n", Enumerable.Range(1, 20));
+            book.CheckPage();
+            book.SendMessage("Next");
+            book.wholeText = "短";
+            book.CheckPage();
+            Assert.Equal("短", book.GetComponent<Text>().text);
         }
 
         [Fact]
@@ -301,6 +320,7 @@ namespace Tests
             Engine.Run(1f);
             Assert.Equal(MRFsay.State.firstCome, say.stateNow);
             Assert.Equal(0, ES3.Load<int>("todayAdsCount", Saves));
+            Assert.Equal(0, MRFsay.todayAdsCount);
         }
 
         /// <summary>A visitor watching an ad; mine: the ad was shown by its own MRF_AdsLoad, whose result is not heard yet.</summary>
@@ -339,6 +359,12 @@ namespace Tests
             ads = Watching(false); // another script's ad
             ads.OnUnityAdsDidFinish(ads.myPlacementId, ShowResult.Skipped);
             Assert.Equal(MRFsay.State.playerWatching, ads.mrfsay.stateNow);
+
+            ads = Watching(true); // another placement's ad, then its own heard after a scene change
+            ads.OnUnityAdsDidFinish("video", ShowResult.Finished);
+            Fresh.Start();
+            Advertisement.Show(ads.myPlacementId);
+            Assert.False(ObjectsMaster.mrf_gift);
         }
 
         [Fact]

@@ -59,6 +59,8 @@ namespace UnityEngine.Advertisements
                 listeners.Add(listener);
         }
 
+        public static void RemoveListener(IUnityAdsListener listener) => listeners.Remove(listener);
+
         public static void Show(string placementId)
         {
             Ask(placementId);
