@@ -85,7 +85,7 @@ public class MRFsay : ReadCsv
 
     private void Start()
     {
-        ES3Settings settings = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+        ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
         if (ES3.KeyExists("likeAds", settings))
         {
             likeAds = ES3.Load<int>("likeAds", settings);
@@ -154,7 +154,7 @@ public class MRFsay : ReadCsv
         GetComponent<SpriteRenderer>().enabled = false;
         // Stays a single empty entry when there is no saved date.
         string[] date = { "" };
-        ES3Settings settings = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+        ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
         if (mrfComeDate == "")
         {
             historyFirstCome = true;
@@ -227,7 +227,7 @@ public class MRFsay : ReadCsv
         if (!save)
         {
             save = true;
-            ES3Settings settings = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+            ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
             ES3.Save("mrfComeDate", mrfComeDate, settings);
         }
         switch (stateNow)
@@ -304,7 +304,7 @@ public class MRFsay : ReadCsv
                 {
                     Say(GetDialog("mrf-nomoreads"));
                     todayAdsCount++;
-                    ES3Settings settings = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+                    ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
                     ES3.Save("todayAdsCount", todayAdsCount, settings);
                 }
                 if (testNewWords)
@@ -433,7 +433,7 @@ public class MRFsay : ReadCsv
         // Affection stays within 0..20.
         mrfLike= Mathf.Clamp(mrfLike, 0, 20);
         //保存好感度
-        ES3Settings settings = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+        ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
         ES3.Save("mrfLike", mrfLike, settings);
         int id = UnityEngine.Random.Range(1, 4);
         Say(GetDialog("mrf-thanks" + id));
@@ -458,7 +458,7 @@ public class MRFsay : ReadCsv
         likeAds = Mathf.Clamp(likeAds, 0, 20);
         mrfLike = Mathf.Clamp(mrfLike, 0, 20);
         //保存好感度
-        ES3Settings settings = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+        ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
         ES3.Save("likeAds", likeAds, settings);
         ES3.Save("mrfLike", mrfLike, settings);
         ES3.Save("todayAdsCount", todayAdsCount, settings);
@@ -502,7 +502,7 @@ public class MRFsay : ReadCsv
         mrfLike -=5;
         mrfLike = Mathf.Clamp(mrfLike, 0, 20);
         likeAds = 0;
-        ES3Settings settings = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+        ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
         ES3.Save("mrfLike", mrfLike, settings);
         ES3.Save("likeAds", likeAds, settings);
         Say(GetDialog("mrf-bye"));
@@ -528,7 +528,7 @@ public class MRFsay : ReadCsv
         if (todayVideoCount > 10)//每日赠送限制
         { return false; }
         todayVideoCount++;
-        ES3Settings settings = new ES3Settings(ES3.EncryptionType.Aes, "ES3_PASSWORD_PLACEHOLDER");
+        ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
         if (!firstViedo)
         {
             firstViedo = true;

@@ -10,8 +10,8 @@ using System.Text.Json.Nodes;
 
 public static class ES3
 {
-    /// <summary>Both spellings the game uses name the same value.</summary>
-    public enum EncryptionType { None, AES, Aes = AES }
+    /// <summary>The encryption the game names; this stand-in saves without it.</summary>
+    public enum EncryptionType { None, AES }
 
     static readonly object fileLock = new object();
     static readonly JsonSerializerOptions fileFormat = new JsonSerializerOptions
