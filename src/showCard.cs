@@ -95,7 +95,7 @@ public class ShowCard : MonoBehaviour
                 StopCard();
                 return;
             }
-            //抬起后一帧允许滑动识别
+            //新的触摸按下时允许滑动识别
             if (touch.phase == TouchPhase.Began)
             {
                 allowSildeCheck = true;
