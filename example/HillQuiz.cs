@@ -1,4 +1,4 @@
-// The host's part: the hill scene's quiz, seeds and trees (J12-J18), as the scene file would hold them:
+// The host's part: the hill scene's quiz, seeds and trees, as the scene file would hold them:
 // QA (its question table, card, two choices with right/wrong marks, the right and wrong tips with
 // SeedName), the seed panel (SeedPanel with a Seed button per tree, the item buttons LongerDayButton and
 // VideoLongerDayButton, sow, longer-life and light panels, tree info, LongerDaysText, JustShowDays), the

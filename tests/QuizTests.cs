@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs J12 to J18: the card quiz, seeds, planting, trees, longer life, items and sunny magic.</summary>
+    /// <summary>The card quiz, seeds, planting, trees, longer life, items and sunny magic.</summary>
     public class QuizTests : IClassFixture<Server>
     {
         readonly Server server;
@@ -44,7 +44,7 @@ namespace Tests
         static int Count(string output, string line) => Regex.Matches(output, Regex.Escape(line)).Count;
 
         [Fact]
-        public void J12_RightChoiceGivesSeedWrongGivesWater()
+        public void RightChoiceGivesSeedWrongGivesWater()
         {
             // amygdalus2's questions all have answer 1, amygdalus1's all answer 2.
             var data = Data(("all_my_cards", new List<Card> { new Card(Season.spring, Tree.amygdalus, 2), new Card(Season.spring, Tree.amygdalus, 1) }),
@@ -65,7 +65,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J13_FirstRunGivesOneSeedShownOnItsButton()
+        public void FirstRunGivesOneSeedShownOnItsButton()
         {
             var data = Example.NewDataFolder();
             var output = Example.Run(server.Url, data, "wait 1.5\nclick EntreScene/guide/Choice\n" + Open + string.Concat(Trees.Select(t => "show Canvas/SeedPanel/Seeds/" + t + "\n")) + "quit\n");
@@ -76,7 +76,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J14_SowOnEarthNotOnRootAndTheTreeStays()
+        public void SowOnEarthNotOnRootAndTheTreeStays()
         {
             var data = Data(("all_my_seeds", new Dictionary<Tree, int> { [Tree.malus] = 2 }));
             var output = Example.Run(server.Url, data, Open + "click Canvas/SeedPanel/Seeds/malus\ntap World/Ground/Root\nwait 0.3\nshow Canvas/SeedPanel/SowPanel/Sow\n" +
@@ -95,7 +95,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J15_SavedTreesComeBackByAgeAndTheOldestIsMarked()
+        public void SavedTreesComeBackByAgeAndTheOldestIsMarked()
         {
             var data = Data(("all_my_trees", new List<TreeInfo>
             {
@@ -116,7 +116,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J16_ItemVideoAndSeedEachLengthenATreesLife()
+        public void ItemVideoAndSeedEachLengthenATreesLife()
         {
             using var night = new DeviceClock(22);   // the visitor is away, and his ad with him
             var data = Data(("all_my_trees", new List<TreeInfo> { Planted(Tree.pyrus, 24 * 5, -3, 3) }),
@@ -139,7 +139,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J17_TappingASongBubbleGivesBirdSongsKeptAfterRestart()
+        public void TappingASongBubbleGivesBirdSongsKeptAfterRestart()
         {
             var data = Data();
             var output = Example.Run(server.Url, data, "wait 1.5\ntap SongPop/Song\ntap SongPop/Song\nwait 0.2\nshow Canvas/ObjectNums/BirdSongs\nquit\n");
@@ -150,7 +150,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J18_DoubleTapOnTheSunWithTheRightLightClearsTheWeather()
+        public void DoubleTapOnTheSunWithTheRightLightClearsTheWeather()
         {
             var data = Data(("all_my_objects", new Dictionary<Objects, int> { [Objects.SunLight] = 1, [Objects.StarLight] = 1 }));
             const string twice = "tap World/SunnyMagic\ntap World/SunnyMagic\n";
@@ -176,7 +176,7 @@ namespace Tests
         }
     }
 
-    /// <summary>The rules under J13-J17, in this process on a small scene: the example's seed panel,
+    /// <summary>Seed, tree and item rules, in this process on a small scene: the example's seed panel,
     /// ground, ghost and tree prefabs with the three masters.</summary>
     public class QuizRuleTests
     {
