@@ -275,9 +275,9 @@ public class TreeSelf : MonoBehaviour
         {
             // In seed mode, a release over anything but a tree, or over nothing, clears outlines
             // and the extension UI.
-            if(Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition),out RaycastHit rr))
+            if(Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition),out RaycastHit hit))
             {
-                if (! rr.collider.gameObject.CompareTag("Tree"))
+                if (! hit.collider.gameObject.CompareTag("Tree"))
                 {
                     if (CacheOutLine != null)
                     {
@@ -340,8 +340,8 @@ public class TreeSelf : MonoBehaviour
 
         // End of life is Birthday plus LeftDay; for example, born on day 0 with LeftDay 30,
         // checked on day 29.5, gives lastDay 0.5, so the tree turns brown.
-        var b = me.Birthday.AddDays(me.LeftDay);
-        lastDay = (b - now).TotalDays;
+        var endOfLife = me.Birthday.AddDays(me.LeftDay);
+        lastDay = (endOfLife - now).TotalDays;
         if (lastDay < 1)
         {
             brownTree = true;
