@@ -42,13 +42,13 @@ public class TreeMaster : MonoBehaviour
             MoveBg.treesHaveBeenPlanted = true;
             yield break;
         }
-        foreach (var i in all_my_trees)
+        foreach (var info in all_my_trees)
         {
             GameObject tree = Instantiate(childTree);
-            tree.GetComponent<TreeSelf>().BeTree(i);
+            tree.GetComponent<TreeSelf>().BeTree(info);
 
-            FindOldestTree(i);
-            CountSameTree(i.Species);
+            FindOldestTree(info);
+            CountSameTree(info.Species);
 
             yield return null;
         }
@@ -69,14 +69,14 @@ public class TreeMaster : MonoBehaviour
 
     void FindOldestTree(TreeInfo info)
     {
-        TimeSpan s = DateTime.Now - info.Birthday;
+        TimeSpan age = DateTime.Now - info.Birthday;
         // A tree counts as oldest only if it is more than 4 days old. oldestTree stays null if no
         // tree is.
-        if (s.TotalDays > minAgeForSheshen)
+        if (age.TotalDays > minAgeForSheshen)
         {
-            if (s.TotalMinutes > minute_age)
+            if (age.TotalMinutes > minute_age)
             {
-                minute_age = s.TotalMinutes;
+                minute_age = age.TotalMinutes;
                 oldestTree = info;
             }
         }
