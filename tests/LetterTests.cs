@@ -13,7 +13,7 @@ using Kit = Example.Kit;
 
 namespace Tests
 {
-    /// <summary>Jobs J19 to J24: letters, the letter book, announcements, the visitor and the ads.</summary>
+    /// <summary>Letters, the letter book, announcements, the visitor and the ads.</summary>
     public class LetterTests : IClassFixture<Server>
     {
         readonly Server server;
@@ -32,7 +32,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J19_LetterRequestedHalfAMinuteAfterStart()
+        public void LetterRequestedHalfAMinuteAfterStart()
         {
             var output = Example.Run(server.Url, WithTree(), Enter + "wait 0.2\nshow Canvas/LetterButton\nwait 2\nshow Canvas/LetterButton\nquit\n", 60);
             Assert.InRange(output.IndexOf("Canvas/LetterButton: inactive"), 0, output.IndexOf("请求章节：10"));
@@ -40,7 +40,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J20_LetterReadPageByPageIntoTheInboxAndTheBook()
+        public void LetterReadPageByPageIntoTheInboxAndTheBook()
         {
             var data = WithTree();
             const string page = "tap Canvas/Letter/Text\nwait 0.7\nshow Canvas/Letter/Text\n";
@@ -64,7 +64,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J21_LongLetterPagedInTheBookAndTurnedBySwipes()
+        public void LongLetterPagedInTheBookAndTurnedBySwipes()
         {
             Application.persistentDataPath = Example.NewDataFolder();
             NewLettre.SaveCSV("10", string.Join("|", Enumerable.Range(1, 20).Select(i => "第" + i + "行")));
@@ -89,7 +89,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J22_FirstLaunchPostThenTheServersAnnouncement()
+        public void FirstLaunchPostThenTheServersAnnouncement()
         {
             var data = Example.NewDataFolder();
             var output = Example.Run(server.Url, data, Enter + "wait 0.5\nshow Canvas/ShowAnnounce\nclick Canvas/ShowAnnounce/Button\nshow Canvas/ShowAnnounce\n"
@@ -103,7 +103,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J23_VisitorGreetsShowsAnAdAndGivesALight()
+        public void VisitorGreetsShowsAnAdAndGivesALight()
         {
             var data = Example.NewDataFolder();
             const string next = "tap World/MRFsay\nwait 0.7\nshow Canvas/MRFDialog/Text\n";
@@ -122,7 +122,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J24_GoogleRewardedAdPaysAndReloads()
+        public void GoogleRewardedAdPaysAndReloads()
         {
             var output = Example.Run(server.Url, Example.NewDataFolder(), Enter + "wait 0.5\nclick Canvas/AdsButton\nquit\n", 30);
             int shown = output.IndexOf("广告HandleRewardedAdRewarded event received for 10 coins");
@@ -257,7 +257,7 @@ namespace Tests
         [Fact]
         public void VisitorComesByDayWithACheckedClock()
         {
-            // Coming at noon on a checked clock is J23's; here the three ways it stays away.
+            // Coming at noon on a checked clock is tested above; here the three ways it stays away.
             foreach (var (hour, online) in new[] { (4, true), (21, true), (12, false) })
                 using (new DeviceClock(hour))
                 {
