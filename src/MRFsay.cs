@@ -170,7 +170,7 @@ public class MRFsay : ReadCsv
             if (date[0] == DateTime.Now.ToShortDateString())
             {
                 //mrf跨日期
-                if (date[1] == "8" && UnityEngine.Random.Range(-4, 24) > ((float)mrfLike))//概率减少
+                if (date[1] == "8" && UnityEngine.Random.Range(-4, 24) > mrfLike)//概率减少
                 {
                     this.gameObject.SetActive(false);
                     return;
@@ -197,7 +197,7 @@ public class MRFsay : ReadCsv
             {
                 //生成完全新的日子
                 //mrf判定是否加载 概率增加
-                if (UnityEngine.Random.Range(-4, 24) > ((float)mrfLike))
+                if (UnityEngine.Random.Range(-4, 24) > mrfLike)
                 {
                     print("好感度:" + mrfLike);
                     this.gameObject.SetActive(false);
@@ -253,8 +253,7 @@ public class MRFsay : ReadCsv
                 else
                 {
                     // Picks greetings mrf-hello1..5; the upper bound is exclusive.
-                    int temp_1 = UnityEngine.Random.Range(1, 6);
-                    Say(GetDialog("mrf-hello" + temp_1));
+                    Say(GetDialog("mrf-hello" + UnityEngine.Random.Range(1, 6)));
                     GiveVideo();
                 }
                 todayFisrtCome = true;
@@ -418,8 +417,7 @@ public class MRFsay : ReadCsv
     {
         originSay = origin;
         // In the table, '|' marks a line break and '$' a page break.
-        string temp = originSay.Replace('|', '\n');
-        paragraphSay = temp.Split('$');
+        paragraphSay = originSay.Replace('|', '\n').Split('$');
         typewriter.GetPages(paragraphSay);
     }
 
