@@ -122,8 +122,7 @@ public class NewLettre : ReadCsvInFile
     {
         // In the letter text '|' marks a line break and '$' a page break, so "a|b$c" gives the
         // pages "a\nb" and "c".
-        string _lettre = text.Replace('|', '\n');
-        pageText = _lettre.Split('$');
+        pageText = text.Replace('|', '\n').Split('$');
     }
 
     /// <summary>

@@ -90,9 +90,7 @@ public class ShowAnnounce : ReadCsv
         ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "ES3_PASSWORD_PLACEHOLDER");
         ES3.Save<string>("usedAnnouce", usedAnnouce, settings);
 
-        string any = origin.Replace('|', '\n');
-        string[] ss = any.Split('$');
-        GetPages(ss);
+        GetPages(origin.Replace('|', '\n').Split('$'));
     }
 
     private void GetPages(string[] p)
