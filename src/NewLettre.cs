@@ -98,7 +98,7 @@ public class NewLettre : ReadCsvInFile
     /// <param name="originalLetter">文本信息</param>
     private void ShowNewLetter(string id, string originalLetter)
     {
-        MonoBehaviour.print(id);
+        print(id);
         // If the id is already in the inbox the letter is not shown again and the state stays
         // newLettre.
         if (!SaveNewChapter(id, originalLetter))
@@ -106,7 +106,7 @@ public class NewLettre : ReadCsvInFile
             return;
         }
         SplitToPage(originalLetter);
-        MonoBehaviour.print(typewriter);
+        print(typewriter);
         typewriter.GetPages(pageText);
 
         if (NewLetter != null)
@@ -141,7 +141,7 @@ public class NewLettre : ReadCsvInFile
         SaveCSV(id, text);//存一下ID和文本
         // The read is delayed one second so the appended row is in the file before the in-memory
         // table is reloaded.
-        base.Invoke(nameof(ReRead), 1);
+        Invoke(nameof(ReRead), 1);
         return true;
     }
 
