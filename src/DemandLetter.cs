@@ -164,10 +164,10 @@ public class DemandLetter : ReadCsv
                             Tree needTree = default(Tree);
                             string have = s.Split('>')[1];
                             int haveNum = 0;
-                            int.TryParse(need, out int a);
+                            int.TryParse(need, out int treeNumber);
                             int.TryParse(have, out haveNum);
-                            needTree = (Tree)a;
-                            if (a == 0) continue;
+                            needTree = (Tree)treeNumber;
+                            if (treeNumber == 0) continue;
                             TreeMaster.sameTrees.TryGetValue(needTree, out int num);
                             Debug.Log(originId + "需要" + needTree + haveNum + "我有" + num);
                             // Every counted entry must be met; one shortfall stops the row. If no
