@@ -1,4 +1,4 @@
-// The host's part: the hill's sky, weather, camera and panels (J25-J32), as the scene file would hold
+// The host's part: the hill's sky, weather, camera and panels, as the scene file would hold
 // them: TimeOnHill's night objects, stars and sunrise glow; WeatherMaster's rain (MakeRainDrop with the
 // Raindrop and ripple prefabs over the River), clouds and rainbow; the background (NightTeinte, MoveBg)
 // and the House (HouseMenu, RenderOrder, ChartController for the DialogBox); ScreenFit on the camera;

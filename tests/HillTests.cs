@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs J25 to J32: the hill's sky, weather, camera, panels, notes, sound, quit and drawing order.</summary>
+    /// <summary>The hill's sky, weather, camera, panels, notes, sound, quit and drawing order.</summary>
     public class HillTests : IClassFixture<Server>
     {
         readonly Server server;
@@ -20,7 +20,7 @@ namespace Tests
         static bool HasLine(string output, string line) => output.Split('\n').Any(l => l.Trim() == line);
 
         [Fact]
-        public void J25_SkyFollowsTheDeviceHour()
+        public void SkyFollowsTheDeviceHour()
         {
             int before = DateTime.Now.Hour;
             var output = Example.Run(server.Url, Example.NewDataFolder(), Enter + "show World/Sky/Night\nshow World/Sky/Stars\nquit\n");
@@ -33,7 +33,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J26_WeatherTakesTheServersNumber()
+        public void WeatherTakesTheServersNumber()
         {
             // A server whose messages hold today's weather: 1, clouds.
             var data = Example.NewDataFolder();
@@ -57,7 +57,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J27_TappingTheHouseGlidesToItAndOpensTheMenu()
+        public void TappingTheHouseGlidesToItAndOpensTheMenu()
         {
             const string cam = "show Main Camera\n";
             var output = Example.Run(server.Url, Example.NewDataFolder(), Enter + cam + "wheel 3\n" + cam + "pinch in\n" + cam + "pinch out\n" + cam + "tilt 0.5 0\n" + cam +
@@ -73,7 +73,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J28_PanelsPageByButtonsAndSwipes()
+        public void PanelsPageByButtonsAndSwipes()
         {
             var output = Example.Run(server.Url, Example.NewDataFolder(), Enter + "tap World/House\nwait 1\nclick Canvas/HouseMenu/Book\nshow Canvas/HouseMenu\n" +
                 "click Canvas/PlantBook/Buttons/Page1\nswipe left\nshow Canvas/PlantBook/Page2\nswipe left\nshow Canvas/PlantBook/Page2\nswipe right\nshow Canvas/PlantBook/Page1\n" +
@@ -97,7 +97,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J29_NotesLinksAndTheDate()
+        public void NotesLinksAndTheDate()
         {
             var output = Example.Run(server.Url, Example.NewDataFolder(), Enter + "tap World/House\nwait 1\nshow Canvas/HouseMenu/Clock\nclick Canvas/HouseMenu/Watch\nclick Canvas/HouseMenu/Book\n" +
                 "click Canvas/PlantBook/Notes/ticket\nshow Canvas/PlantBook/Notes/NoteBox\nclick Canvas/PlantBook/Link\nshow Canvas/Debug/Log\nquit\n", 2);
@@ -108,7 +108,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J30_ClicksPlayAndBirdsSingByDay()
+        public void ClicksPlayAndBirdsSingByDay()
         {
             var output = Example.Run(server.Url, Example.NewDataFolder(), Enter + "tap World/House\nwait 1\nclick Canvas/HouseMenu/Help\nwait 1\nquit\n");
             Assert.Contains("Sound: click on Source", output);
@@ -116,7 +116,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J31_EscapeOpensTheQuitPanelAndItsButtonQuits()
+        public void EscapeOpensTheQuitPanelAndItsButtonQuits()
         {
             var output = Example.Run(server.Url, Example.NewDataFolder(), Enter + "show Canvas/QuitPanel\nkey escape\nshow Canvas/QuitPanel\nclick Canvas/QuitPanel/Yes\nshow Canvas\n");
             Assert.Contains("Canvas/QuitPanel: inactive", output);
@@ -126,7 +126,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J32_TheStartTipFadesAwayAndATestTreeGrows()
+        public void TheStartTipFadesAwayAndATestTreeGrows()
         {
             var output = Example.Run(server.Url, Example.NewDataFolder(), Enter + "show Canvas/Tip\nclick Canvas/Debug/TestTree\nshow World/Back/ChildTree(Clone)\nwait 7\nshow Canvas/Tip\nquit\n");
             Assert.Contains("World/Back/ChildTree(Clone): active", output);
@@ -528,7 +528,7 @@ namespace Tests
         [Fact]
         public void LinksTakeAGivenAddressOverTheTableAndSkipUnknownIds()
         {
-            // A note, a link by id and the log are J29's; here a link given directly and one of an unknown id.
+            // A note, a link by id and the log are NotesLinksAndTheDate's; here a link given directly and one of an unknown id.
             Fresh.Start();
             Application.openedUrls.Clear();
             Button direct = null, none = null;
