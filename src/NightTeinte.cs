@@ -16,7 +16,7 @@ public class NightTeinte : MonoBehaviour
     Color transColor, originColor;
     float tr, tg, tb, ta;
     float Or, og, ob, oa;
-    bool fi,fadeout;
+    bool fadein,fadeout;
 
     void Start()
     {
@@ -64,7 +64,7 @@ public class NightTeinte : MonoBehaviour
         {
             GetComponent<AutoFade>().ResetOriginColor(sprite.color);
             StopAllCoroutines();
-            fi = fadeout = false;
+            fadein = fadeout = false;
         }
     }
 
@@ -78,7 +78,7 @@ public class NightTeinte : MonoBehaviour
 
     void SunSet()
     {
-        if (!fi)
+        if (!fadein)
             StartCoroutine(FadeIn());
     }
 
@@ -92,7 +92,7 @@ public class NightTeinte : MonoBehaviour
 
     IEnumerator FadeIn()
     {
-        fi = true;
+        fadein = true;
         yield return new WaitForSecondsRealtime(15);
         // 60 / 0.05 gives 1200 steps of 0.001 each, about 24 seconds of realtime waits; a channel
         // stops once it reaches the target.
@@ -109,7 +109,7 @@ public class NightTeinte : MonoBehaviour
             yield return new WaitForSecondsRealtime(0.02f);
         }
 
-        fi = false;
+        fadein = false;
     }
 
     IEnumerator FadeOut()
