@@ -51,8 +51,8 @@ public class NightTeinte : MonoBehaviour
             SunRise();
         }
 
-        TimeOnHill.SunRise += new TimeOnHill.Dele(SunRise);
-        TimeOnHill.SunSet += new TimeOnHill.Dele(SunSet);
+        TimeOnHill.SunRise += SunRise;
+        TimeOnHill.SunSet += SunSet;
         WeatherMaster.CloudsGoAway += SetAutoFadeColorCorrect;
 
 
@@ -70,8 +70,8 @@ public class NightTeinte : MonoBehaviour
 
     void OnDestroy()
     {
-        TimeOnHill.SunRise -= new TimeOnHill.Dele(SunRise);
-        TimeOnHill.SunSet -= new TimeOnHill.Dele(SunSet);
+        TimeOnHill.SunRise -= SunRise;
+        TimeOnHill.SunSet -= SunSet;
         WeatherMaster.CloudsGoAway -= SetAutoFadeColorCorrect;
 
     }
