@@ -36,7 +36,7 @@ public class ScreenFit : PinchForCamera
     private void Awake()
     {
         // Height over width, so portrait screens are above 1; 2688/1242 is about 2.16.
-        screenRate = (float)Screen.height / (float)Screen.width;
+        screenRate = (float)Screen.height / Screen.width;
         
         FitCamera();
 
@@ -108,7 +108,7 @@ public class ScreenFit : PinchForCamera
         }
         else
         {
-            screenRate = (float)Screen.height / (float)Screen.width;
+            screenRate = (float)Screen.height / Screen.width;
         }
         // Zoom limit so the view fits the background width; with width 10 and ratio 2 it is
         // 0.5*2*10-0.2 = 9.8.
