@@ -104,7 +104,7 @@ public class ScreenFit : PinchForCamera
         
         if (ScreenFit.screenRate < minWideRate)
         {
-            screenRate = 16f / 9f;
+            screenRate = minWideRate;
         }
         else
         {
