@@ -39,7 +39,7 @@ public class Pinch : MonoBehaviour
     {
         rectTrans = GetComponent<RectTransform>();
         // The starting position is cached so that OnEnable can restore it when enableReset is set.
-        originTrans = (Vector3)rectTrans.anchoredPosition;
+        originTrans = rectTrans.anchoredPosition;
     }
 
     public void OnEnable()
