@@ -82,11 +82,11 @@ public class Pinch : MonoBehaviour
                 if (!moveUpDown)
                     y = 0;
                 rectTrans.anchoredPosition += new Vector2(x * speed, y * speed);
-                Vector2 vector2 = rectTrans.anchoredPosition;
+                Vector2 position = rectTrans.anchoredPosition;
                 float scale = transform.localScale.x;
                 // The limits are multiplied by the scale. At scale 2, x is kept within -1000..1000
                 // for the default left and right values.
-                rectTrans.anchoredPosition = new Vector2(Mathf.Clamp(vector2.x, left * scale, right * scale), Mathf.Clamp(vector2.y, down * scale, up * scale));
+                rectTrans.anchoredPosition = new Vector2(Mathf.Clamp(position.x, left * scale, right * scale), Mathf.Clamp(position.y, down * scale, up * scale));
             }
         }
     }
