@@ -162,7 +162,7 @@ public class WeatherMaster : MonoBehaviour
         if (!AllowRainbow())
         {
             today_weather = Weather.sun;
-            saveTodayWeather = System.DateTime.Now.ToShortDateString() + ";" + 0;
+            saveTodayWeather = System.DateTime.Now.ToShortDateString() + ";" + (int)Weather.sun;
             ES3Settings setting = new ES3Settings(ES3.EncryptionType.AES, "ENCRYPTION_PASSWORD_PLACEHOLDER");
             ES3.Save<string>("saveTodayWeather", saveTodayWeather, setting);
         }
@@ -196,11 +196,11 @@ public class WeatherMaster : MonoBehaviour
             rainbow.GetComponent<SpriteAutoFade>().appearAtOnce = false;
             if (moringRainbow)
             {
-                saveTodayWeather = System.DateTime.Now.ToShortDateString() + ";" + 3;
+                saveTodayWeather = System.DateTime.Now.ToShortDateString() + ";" + (int)Weather.rainbow_mor;
             }
             else if (afternoonRainbow)
             {
-                saveTodayWeather = System.DateTime.Now.ToShortDateString() + ";" + 4;
+                saveTodayWeather = System.DateTime.Now.ToShortDateString() + ";" + (int)Weather.rainbow_aft;
             }
             ES3Settings setting = new ES3Settings(ES3.EncryptionType.AES, "ENCRYPTION_PASSWORD_PLACEHOLDER");
             ES3.Save<string>("saveTodayWeather", saveTodayWeather, setting);
