@@ -22,6 +22,6 @@ public class ChartController : MonoBehaviour
             Invoke("SMP", 1);
             return;
         }
-        DialogBox.instance.ReceivePosition(base.gameObject.transform, new Vector3(offsetX, offsetY, 0));
+        DialogBox.instance.ReceivePosition(gameObject.transform, new Vector3(offsetX, offsetY, 0));
     }
 }
