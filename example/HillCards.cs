@@ -1,4 +1,4 @@
-// The host's part: the hill scene's cards (J6-J11), as the scene file would hold them: AddCard and
+// The host's part: the hill scene's cards, as the scene file would hold them: AddCard and
 // GetCard beside CardMaster; the reservation panel (24 HourButtons with their Flower marks and
 // NotYetReserveSigh); the new-card panel (ShowNewCard, its star prefab and sounds); the card strip
 // (ShowCard with its neighbours, NumberImage/Number, signs, CardRotate, NoCardSign, ObserveCard);

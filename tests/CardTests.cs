@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs J6 to J11: reserving hours, collecting and keeping cards, the new-card panel, the
+    /// <summary>Reserving hours, collecting and keeping cards, the new-card panel, the
     /// card strip and the plant book; then the rules they rest on.</summary>
     public class CardTests : IClassFixture<Server>
     {
@@ -48,7 +48,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J6_ReservedHoursAreSavedAndShownAgainAfterARestart()
+        public void ReservedHoursAreSavedAndShownAgainAfterARestart()
         {
             var yesterday = ChinaNow.AddDays(-1);
             var data = Saved(("all_my_cards", new List<Card> { Card(Tree.prunus, 1) }), ("today_reserve", new CardRecord(yesterday, 1, 2, 3)),
@@ -70,7 +70,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J7_EarlierReservationsGiveTheServersCardsOnlyOnce()
+        public void EarlierReservationsGiveTheServersCardsOnlyOnce()
         {
             var twoDaysAgo = ChinaNow.AddDays(-2);
             var data = Saved(("all_my_cards", new List<Card> { Card(Tree.prunus, 1) }), ("today_reserve", new CardRecord(twoDaysAgo, 0, 30, -1)));
@@ -87,7 +87,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J8_ANewGameIsGivenTwoCardsThatAreKept()
+        public void ANewGameIsGivenTwoCardsThatAreKept()
         {
             var data = Example.NewDataFolder();
             var first = Example.Run(server.Url, data, "wait 1\nclick EntreScene/guide/Choice\nwait 1\nquit\n", 2);
@@ -104,7 +104,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J9_TheNewCardsPanelShowsEachCardThenSlidesAway()
+        public void TheNewCardsPanelShowsEachCardThenSlidesAway()
         {
             const string C = "Canvas/NewCards/Frame/Card";
             var output = Example.Run(server.Url, Example.NewDataFolder(), "wait 1\nclick EntreScene/guide/Choice\nwait 1\nshow Canvas/NewCards/Amount\n"
@@ -117,7 +117,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J10_TheCardStripRollsOnSwipesAndCountsDuplicates()
+        public void TheCardStripRollsOnSwipesAndCountsDuplicates()
         {
             var data = Saved(("all_my_cards", new List<Card> { Card(Tree.prunus, 1), Card(Tree.prunus, 1), Card(Tree.cerasus, 2), Card(Tree.malus, 3) }));
             const string N = "Canvas/Cards/Card/NumberImage";
@@ -132,7 +132,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J11_ThePlantBookShowsUnlockedTreesAndFollowsNewCards()
+        public void ThePlantBookShowsUnlockedTreesAndFollowsNewCards()
         {
             var twoDaysAgo = ChinaNow.AddDays(-2);
             var data = Saved(("all_my_cards", new List<Card>()), ("unlockedTree", new List<Tree>()), ("today_reserve", new CardRecord(twoDaysAgo, 0, -2, -3)));
@@ -147,7 +147,7 @@ namespace Tests
                 B + tree + "Tip: active text=\"" + tip + "\"", B + locked + ": inactive text=\"" + locked + "\"", B + locked + "Tip: active text=\"尚未解锁本页\"" }, lines);
         }
 
-        // ---- the rules the jobs rest on, in this process ----
+        // ---- the rules these rest on, in this process ----
 
         static object Call(object target, string method, params object[] args) =>
             target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs J1 to J5: start-up against the server stand-in.</summary>
+    /// <summary>Start-up against the server stand-in.</summary>
     public class StartupTests : IClassFixture<Server>
     {
         readonly Server server;
@@ -14,7 +14,7 @@ namespace Tests
         static string DeadServer => "http://127.0.0.1:" + Server.FreePort();
 
         [Fact]
-        public void J1_ClockCheckLoadsHillScene()
+        public void ClockCheckLoadsHillScene()
         {
             var data = Example.NewDataFolder();
             var output = Example.Run(server.Url, data, "wait 2\nclick EntreScene/guide/Choice\nwait 6\nshow Canvas\nshow EntreScene/guide\nquit\n");
@@ -24,7 +24,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J2_OfflineStartShowsNoInternetAndLoadsOnItsButton()
+        public void OfflineStartShowsNoInternetAndLoadsOnItsButton()
         {
             var data = Example.NewDataFolder();
             Example.Run(server.Url, data, "wait 2\nclick EntreScene/guide/Choice\nwait 2\nquit\n");
@@ -36,7 +36,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J3_NewPlayerWaitsForTheGuideAndQuitEnds()
+        public void NewPlayerWaitsForTheGuideAndQuitEnds()
         {
             var data = Example.NewDataFolder();
             var output = Example.Run(server.Url, data, "wait 3\nshow EntreScene/guide\nshow Canvas\nclick EntreScene/guide/Choice\nwait 2\nshow Canvas\nclick EntreScene/guide/Quit\nshow Canvas\n");
@@ -60,7 +60,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J4_TimeRecheckAfterALetterWasFetched()
+        public void TimeRecheckAfterALetterWasFetched()
         {
             EntryInProcess(server.Url);
             RunUntil(() => EntreScene.realTime);
@@ -74,7 +74,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J5_ServerDataAndErrorMarkers()
+        public void ServerDataAndErrorMarkers()
         {
             EntryInProcess(server.Url);
             var data = GetDataFromServer.instance;
