@@ -52,9 +52,9 @@ public class EntreScene: MonoBehaviour
     private void Start()
     {
         StartCoroutine("CheckInternet");
-        ES3Settings hardPlan = new ES3Settings(ES3.EncryptionType.AES, "YOUR_SAVE_PASSWORD");
+        ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "YOUR_SAVE_PASSWORD");
         // No saved cards marks a new player, who must finish the guide before the scene loads.
-        if (!ES3.KeyExists("all_my_cards", hardPlan))
+        if (!ES3.KeyExists("all_my_cards", settings))
         {
             newPlayer = true;
         }
@@ -124,16 +124,16 @@ public class EntreScene: MonoBehaviour
         }
         print("尝试与服务器沟通：" + connect + " 检查时间结果为：" + realTime);
         //无时间的是从没储存过，退出游戏
-        ES3Settings hardPlan = new ES3Settings(ES3.EncryptionType.AES, "YOUR_SAVE_PASSWORD");
+        ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "YOUR_SAVE_PASSWORD");
         // Without a verified time the no-internet panel is shown and the last saved verified time
         // is loaded. nextScene stays false until LoadOffLineScene is called.
         if (!realTime)
         {
             //每个Canvas都调用一下解脸锁，不然界面出来之前一张闪过会非常影响体验
             noInternet.SetActive(true);
-            if (ES3.KeyExists("lastRealTime", hardPlan))
+            if (ES3.KeyExists("lastRealTime", settings))
             {
-                lastRealTime = ES3.Load<DateTime>("lastRealTime", hardPlan);
+                lastRealTime = ES3.Load<DateTime>("lastRealTime", settings);
             }
         }
         //有时间进行存储
@@ -142,7 +142,7 @@ public class EntreScene: MonoBehaviour
             // boardTime starts the 2-hour window checked by WrongTime.
             boardTime = System.DateTime.Now;
             lastRealTime = System.DateTime.Now;
-            ES3.Save<DateTime>("lastRealTime", lastRealTime, hardPlan);
+            ES3.Save<DateTime>("lastRealTime", lastRealTime, settings);
             GetDataFromServer.instance.GetSixCard();
             GetDataFromServer.instance.GetTodayMessage();
             nextScene = true;
