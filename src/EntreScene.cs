@@ -157,18 +157,18 @@ public class EntreScene: MonoBehaviour
     /// </summary>
     string GetNowHour()
     {
-        int m;
+        int hour;
         DateTime now = DateTime.Now;
         now = now.ToUniversalTime();
         now = now.AddHours(8);
-        m = now.Hour;
-        if (m < 10)
+        hour = now.Hour;
+        if (hour < 10)
         {
-            return "0" + m.ToString();
+            return "0" + hour.ToString();
         }
         else
         {
-            return m.ToString();
+            return hour.ToString();
         }
     }
     /// <summary>
