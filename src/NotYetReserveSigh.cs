@@ -7,20 +7,20 @@ public class NotYetReserveSigh : MonoBehaviour
 {
     private void OnEnable()
     {
-        ES3Settings set = new ES3Settings(ES3.EncryptionType.AES, "YOUR_SAVE_ENCRYPTION_PASSWORD");
-        if (ES3.KeyExists("today_reserve", set))
+        ES3Settings settings = new ES3Settings(ES3.EncryptionType.AES, "YOUR_SAVE_ENCRYPTION_PASSWORD");
+        if (ES3.KeyExists("today_reserve", settings))
         {
-            CardRecord record = ES3.Load<CardRecord>("today_reserve", set);
-            var a =record.my_date;
-            a = a.Date;
+            CardRecord record = ES3.Load<CardRecord>("today_reserve", settings);
+            var reserveDay =record.my_date;
+            reserveDay = reserveDay.Date;
 
-            var b = DateTime.Now;
+            var today = DateTime.Now;
             // Today is counted in UTC+8, so the day changes at 16:00 UTC whatever the device's
             // time zone.
-            b = b.ToUniversalTime();
-            b = b.AddHours(8);
-            b = b.Date;
-            if (a == b)
+            today = today.ToUniversalTime();
+            today = today.AddHours(8);
+            today = today.Date;
+            if (reserveDay == today)
             {
                 gameObject.SetActive(false);
             }
