@@ -62,13 +62,13 @@ public class CardMaster: MonoBehaviour
             if (EntreScene.WrongTime()) return;               //若存档造假，则不赠卡
 
             Debug.Log("新游戏赠卡");
-            // Random.Range(1, 10) never returns 10, so the two checks after it never change a or
-            // b.
-            int a = Random.Range(1, 10);
-            int b = Random.Range(1, 10);
-            if (a == 10) a = 1;
-            if (b == 10) b = 2;
-            AddNewCards(a, b); //添加2张卡片 
+            // Random.Range(1, 10) never returns 10, so the two checks after it never change
+            // firstTree or secondTree.
+            int firstTree = Random.Range(1, 10);
+            int secondTree = Random.Range(1, 10);
+            if (firstTree == 10) firstTree = 1;
+            if (secondTree == 10) secondTree = 2;
+            AddNewCards(firstTree, secondTree); //添加2张卡片 
         }
     }
 
