@@ -183,17 +183,17 @@ public class ShowCard : MonoBehaviour
     public void NextCard(bool right)
     {
         StopCard();
-        int a = cardIndexNow;
+        int index = cardIndexNow;
         if (right)
         {
-            a++;
+            index++;
         }
         else
         {
-            a--;
+            index--;
         }
         // ShowNowCard clamps again and returns early on an empty list.
-        cardIndexNow = Mathf.Clamp(a,0,CardMaster.different_cards.Count-1);
+        cardIndexNow = Mathf.Clamp(index,0,CardMaster.different_cards.Count-1);
         ShowNowCard();
     }
 
@@ -238,12 +238,12 @@ public class ShowCard : MonoBehaviour
         {
             button_me.interactable = false;
             image.enabled = false;
-            foreach (Image a in cardRight) {
-                a.enabled = false;
+            foreach (Image card in cardRight) {
+                card.enabled = false;
             }
-            foreach (Image b in cardLeft)
+            foreach (Image card in cardLeft)
             {
-                b.enabled = false;
+                card.enabled = false;
             }
             return;
         }
