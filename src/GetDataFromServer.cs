@@ -180,9 +180,9 @@ public class GetDataFromServer : MonoBehaviour
             getcardCoro = true;
             Debug.Log("开始获取卡牌");
 
-            int[] temp = { -1 };
+            int[] ids = { -1 };
             // Resets the result to loading so callers can poll for the answer.
-            treeSpecies = temp;
+            treeSpecies = ids;
 
             State dataState = State.wait;
 
@@ -205,7 +205,7 @@ public class GetDataFromServer : MonoBehaviour
             {
                 ++times;
 
-                // On timeout the state stays wait, and temp keeps -1.
+                // On timeout the state stays wait, and ids keeps -1.
                 if (times > normalWaitFrame)
                 {
                     break;
@@ -217,15 +217,15 @@ public class GetDataFromServer : MonoBehaviour
 
             if (dataState == State.done)
             {
-                temp = TreeIndex.CreateFromJSON(jsonString).IDs;
+                ids = TreeIndex.CreateFromJSON(jsonString).IDs;
             }
 
             if (dataState == State.error)
             {
-                temp = new int[] { -7 };
+                ids = new int[] { -7 };
             }
 
-            index(temp);
+            index(ids);
 
             getcardCoro = false;
         }
@@ -391,11 +391,11 @@ public class GetDataFromServer : MonoBehaviour
 
             string id = ":";
 
-            int z = 0;
+            int tries = 0;
             while (todayMRFsay == "")
             {
-                ++z;
-                if (z > 5)
+                ++tries;
+                if (tries > 5)
                 {
                     break;
                 }
