@@ -76,13 +76,13 @@ public class AddCard : ReadCsv
             return new string[]  { "" };
         }
 
-        int lLine = me.m_ArrayData.Length;
-        int rN = me.m_ArrayData[0].Length;
-        for (int i = 1; i < lLine; i++)
+        int maxLine = me.m_ArrayData.Length;
+        int maxColumn = me.m_ArrayData[0].Length;
+        for (int i = 1; i < maxLine; i++)
         {
             if (me.m_ArrayData[i][0] == id)
             {
-                for (int j = 0; j < rN; j++)
+                for (int j = 0; j < maxColumn; j++)
                 {
                     if (me.m_ArrayData[i][j] == "1" || me.m_ArrayData[i][j] == "2")
                     {
