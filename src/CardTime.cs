@@ -20,8 +20,7 @@ public class CardTime
 
         foreach (int h in hours)
         {
-            Body hb = new Body(date, h);
-            list.Add(hb);
+            list.Add(new Body(date, h));
         }
 
         Time = list.ToArray();
