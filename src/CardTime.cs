@@ -43,26 +43,26 @@ public class CardTime
         /// </summary>
         private string DateToTomorrowString(DateTime date)
         {
-            DateTime date2 = date.AddDays(1);
+            DateTime tomorrow = date.AddDays(1);
 
-            string _year = date2.Year.ToString();
+            string _year = tomorrow.Year.ToString();
             string _month;
-            if (date2.Month < 10)
+            if (tomorrow.Month < 10)
             {
-                _month = "0" + date2.Month.ToString();
+                _month = "0" + tomorrow.Month.ToString();
             }
             else
             {
-                _month = date2.Month.ToString();
+                _month = tomorrow.Month.ToString();
             }
             string _day;
-            if (date2.Day < 10)
+            if (tomorrow.Day < 10)
             {
-                _day = "0" + date2.Day.ToString();
+                _day = "0" + tomorrow.Day.ToString();
             }
             else
             {
-                _day = date2.Day.ToString();
+                _day = tomorrow.Day.ToString();
             }
 
             return _year + "-" + _month + "-" + _day;
