@@ -140,13 +140,13 @@ public class ReadCsv : MonoBehaviour
         }
 
         //检测是否读取过本情报
-        foreach (var a in autoFillBooks)
+        foreach (var book in autoFillBooks)
         {
 
             // Instances are matched by fileName only.
-            if (a.fileName == fileName)
+            if (book.fileName == fileName)
             {
-                me = a;
+                me = book;
                 return true;
             }
         }

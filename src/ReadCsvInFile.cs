@@ -126,12 +126,12 @@ public class ReadCsvInFile : MonoBehaviour
         }
 
         //检测是否读取过本情报
-        foreach (var a in autoFillBooks)
+        foreach (var book in autoFillBooks)
         {
 
-            if (a.fullPath == fullPath)
+            if (book.fullPath == fullPath)
             {
-                me = a;
+                me = book;
                 return true;
             }
         }
