@@ -374,10 +374,8 @@ public class GetDataFromServer : MonoBehaviour
     string DateToString ()
     {
         // Month and day are not padded, so 2024-1-11 and 2024-11-1 both give "2024111".
-        string date = System.DateTime.Now.Year.ToString() + System.DateTime.Now.Month.ToString()
+        return System.DateTime.Now.Year.ToString() + System.DateTime.Now.Month.ToString()
                            + System.DateTime.Now.Day.ToString();
-
-        return date;
     }
 
     IEnumerator GetAds()
