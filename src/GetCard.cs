@@ -83,8 +83,7 @@ public class GetCard : MonoBehaviour
             {
                 newHours[i] = cc.reserved_hours[i];
             }
-            CardRecord next = new CardRecord(cc.my_date, newHours);
-            onceGetAllRecords.Add(next);
+            onceGetAllRecords.Add(new CardRecord(cc.my_date, newHours));
         }
     }
     /// <summary>
@@ -142,8 +141,7 @@ public class GetCard : MonoBehaviour
                 Debug.Log("最新记录是今天,不领卡");
                 if (ES3.KeyExists("last_reserve", cardSetting))
                 {
-                    CardRecord last_record = ES3.Load<CardRecord>("last_reserve", cardSetting);
-                    AddRecordInWaitingList(last_record);
+                    AddRecordInWaitingList(ES3.Load<CardRecord>("last_reserve", cardSetting));
 
                 }
             }
@@ -587,8 +585,7 @@ public class GetCard : MonoBehaviour
             }
         }
         Debug.Log("记录新条目：已领取卡 " + date.ToShortDateString() + " " + hour);
-        CardRecord new_one = new CardRecord(date, new int[] { hour, -2, -3 });
-        all_got_cards.Add(new_one);
+        all_got_cards.Add(new CardRecord(date, new int[] { hour, -2, -3 }));
         ES3.Save("all_got_cards", all_got_cards, cardSetting);
         return true;
     }
