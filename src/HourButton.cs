@@ -175,7 +175,7 @@ public class HourButton : MonoBehaviour
     {
         image.color = blue;
         my_reserveHour_index = Mathf.Clamp(blueCount, 0, today_reserve.reserved_hours.Length - 1);
-        MonoBehaviour.print(today_date + "index: " + my_reserveHour_index + " hour: " + myHour);
+        print(today_date + "index: " + my_reserveHour_index + " hour: " + myHour);
         blueCount++;
     }
 }
