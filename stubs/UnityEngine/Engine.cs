@@ -269,8 +269,6 @@ namespace UnityEngine
         }
         /// <summary>By name: stops only the coroutines started with that name, as in Unity.</summary>
         public void StopCoroutine(string methodName) { foreach (var co in Engine.coroutines.Where(c => c.owner == this && c.methodName == methodName).ToList()) co.Stop(); }
-        public void StopCoroutine(Coroutine routine) => routine?.Stop();
-        public void StopCoroutine(IEnumerator routine) { foreach (var co in Engine.coroutines.Where(c => c.owner == this && c.Holds(routine)).ToList()) co.Stop(); }
         public void StopAllCoroutines() { foreach (var co in Engine.coroutines.Where(c => c.owner == this).ToList()) co.Stop(); }
 
         /// <summary>Calls the method after t seconds of scaled time, even if the object was deactivated meanwhile.</summary>
@@ -324,7 +322,6 @@ namespace UnityEngine
         {
             this.owner = owner; this.methodName = methodName; stack.Push(routine);
         }
-        internal bool Holds(IEnumerator e) => stack.Contains(e);
         internal void Stop() { finished = true; Engine.coroutines.Remove(this); }
 
         bool Ready()
@@ -393,7 +390,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(src.name, false) { tag = src.tag, layer = src.layer, activeSelfFlag = src.activeSelfFlag };
+            var go = new GameObject(src.name, false) { tag = src.tag, activeSelfFlag = src.activeSelfFlag };
             map[src] = go;
             foreach (var c in src.components)
             {
@@ -450,13 +447,11 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
     [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
     }
 }
 

@@ -8,7 +8,6 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f;
         public Rect rect = new Rect(0, 0, 1, 1);
         public static Camera main => Engine.AllObjects().Where(g => g.activeInHierarchy && g.CompareTag("MainCamera")).Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
@@ -36,9 +35,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
-        public float distance;
-        public Transform transform => collider?.transform;
     }
 
     /// <summary>A 3D box collider: center and size in local units, scaled with the object.</summary>
@@ -46,7 +42,6 @@ namespace UnityEngine
     {
         public Vector3 center;
         public Vector3 size = Vector3.one;
-        public bool isTrigger;
         internal Vector3 Min => transform.position + Vector3.Scale(center - size / 2f, transform.lossyScale);
         internal Vector3 Max => transform.position + Vector3.Scale(center + size / 2f, transform.lossyScale);
         internal bool Live => enabled && gameObject.activeInHierarchy;
@@ -95,7 +90,7 @@ namespace UnityEngine
             {
                 if (!c.Live || !Slab(ray, c.Min, c.Max, out float d) || d > maxDistance || d >= best) continue;
                 best = d;
-                hit = new RaycastHit { collider = c, distance = d, point = ray.origin + ray.direction * d };
+                hit = new RaycastHit { collider = c };
             }
             return hit.collider != null;
         }

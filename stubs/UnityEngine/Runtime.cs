@@ -34,13 +34,12 @@ namespace UnityEngine
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public Vector2 deltaPosition;
         public TouchPhase phase;
     }
 
-    public enum KeyCode { None = 0, Escape = 27, A = 97, S = 115 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     /// <summary>Input as set by the host each frame; presses last one frame.</summary>
     public static class Input

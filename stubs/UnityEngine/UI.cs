@@ -56,7 +56,6 @@ namespace UnityEngine.UI
     {
         public string text = "";
         public int fontSize = 14;
-        public float lineSpacing = 1f;
 
         /// <summary>Lays the text out: full-width characters take the font size, others half of it;
         /// a line breaks at '\n' or where the next character would pass the width.</summary>
@@ -67,7 +66,6 @@ namespace UnityEngine.UI
                 var rt = rectTransform;
                 float width = rt == null ? float.PositiveInfinity : rt.sizeDelta.x;
                 float height = rt == null ? float.PositiveInfinity : rt.sizeDelta.y;
-                float lineHeight = fontSize * lineSpacing;
                 var lines = new List<UILineInfo>();
                 string s = text ?? "";
                 int start = 0; float x = 0;
@@ -79,7 +77,7 @@ namespace UnityEngine.UI
                     if (x + w > width && i > start) { start = i; x = 0; lines.Add(new UILineInfo { startCharIdx = start, height = fontSize }); }
                     x += w;
                 }
-                int fit = float.IsInfinity(height) ? lines.Count : System.Math.Max(0, (int)(height / lineHeight));
+                int fit = float.IsInfinity(height) ? lines.Count : System.Math.Max(0, (int)(height / fontSize));
                 if (lines.Count > fit) lines.RemoveRange(fit, lines.Count - fit);
                 return new TextGenerator { lines = lines };
             }
@@ -108,7 +106,6 @@ namespace UnityEngine.UI
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     public abstract class UnityEventBase
     {
@@ -120,7 +117,6 @@ namespace UnityEngine.Events
         List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
         public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke() { foreach (var c in calls.ToArray()) c(); }
         internal override UnityEventBase Copy()
         {
