@@ -1,6 +1,5 @@
 // The host's part: small helpers that make the objects a scene file would hold.
 using System;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -27,8 +26,6 @@ namespace Example
             foreach (var t in components) go.AddComponent(t);
             return go;
         }
-
-        public static T Add<T>(GameObject go) where T : Component => go.AddComponent<T>();
 
         /// <summary>A button whose click calls the given action, with a Text child.</summary>
         public static Button Button(string name, Transform parent, UnityAction onClick = null, string label = "")
