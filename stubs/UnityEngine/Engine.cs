@@ -27,8 +27,6 @@ namespace UnityEngine
         public const float FrameTime = 1f / 60f;
         /// <summary>Host side: whether frames wait for real time (60 a second), as on a device.</summary>
         public static bool RealTimePacing = true;
-        /// <summary>Host side: the name of the scene now built.</summary>
-        public static string CurrentScene { get; internal set; } = "";
 
         internal static void Register(GameObject go) => all.Add(go);
         /// <summary>Host side: takes an object made in code out of the scene, as a prefab asset.</summary>
@@ -71,7 +69,7 @@ namespace UnityEngine
         {
             foreach (var go in AllObjects().Where(g => g.transform.parent == null)) DestroyNow(go);
             all.Clear(); toDestroy.Clear(); coroutines.Clear(); invokes.Clear(); scenes.Clear();
-            pendingScene = null; pendingSceneOp = null; CurrentScene = ""; paceStart = null; fixedAccumulator = 0;
+            pendingScene = null; pendingSceneOp = null; paceStart = null; fixedAccumulator = 0;
             Time.Reset(); Input.Reset(); Application.quitRequested = false;
         }
 
@@ -79,7 +77,6 @@ namespace UnityEngine
         {
             if (!scenes.TryGetValue(name, out var build)) { Debug.LogError("Scene '" + name + "' couldn't be loaded"); return; }
             foreach (var go in AllObjects().Where(g => g.transform.parent == null && !g.keepOnLoad)) DestroyNow(go);
-            CurrentScene = name;
             Build(build);
         }
 

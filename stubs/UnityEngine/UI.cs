@@ -12,7 +12,6 @@ namespace UnityEngine
         public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
         public Vector2 sizeDelta = new Vector2(100, 100);
         public Vector2 offsetMax;
-        public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
     }
 
     public static class RectTransformUtility
@@ -43,7 +42,6 @@ namespace UnityEngine.UI
     public struct UILineInfo
     {
         public int startCharIdx;
-        public int height;
     }
 
     public class TextGenerator
@@ -69,12 +67,12 @@ namespace UnityEngine.UI
                 var lines = new List<UILineInfo>();
                 string s = text ?? "";
                 int start = 0; float x = 0;
-                lines.Add(new UILineInfo { startCharIdx = 0, height = fontSize });
+                lines.Add(new UILineInfo { startCharIdx = 0 });
                 for (int i = 0; i < s.Length; i++)
                 {
-                    if (s[i] == '\n') { start = i + 1; x = 0; lines.Add(new UILineInfo { startCharIdx = start, height = fontSize }); continue; }
+                    if (s[i] == '\n') { start = i + 1; x = 0; lines.Add(new UILineInfo { startCharIdx = start }); continue; }
                     float w = s[i] < 0x2E80 ? fontSize * 0.5f : fontSize;
-                    if (x + w > width && i > start) { start = i; x = 0; lines.Add(new UILineInfo { startCharIdx = start, height = fontSize }); }
+                    if (x + w > width && i > start) { start = i; x = 0; lines.Add(new UILineInfo { startCharIdx = start }); }
                     x += w;
                 }
                 int fit = float.IsInfinity(height) ? lines.Count : System.Math.Max(0, (int)(height / fontSize));
