@@ -153,7 +153,7 @@ namespace UnityEngine
             invokes.RemoveAll(i => i.owner.destroyed);
         }
 
-        internal static MethodInfo Find(Type type, string name)
+        internal static MethodInfo FindMethod(Type type, string name)
         {
             if (methods.TryGetValue((type, name), out var m)) return m;
             for (var t = type; t != null && m == null; t = t.BaseType)
@@ -168,7 +168,7 @@ namespace UnityEngine
         /// an enumerator runs as a coroutine. Returns whether the method exists.</summary>
         internal static bool CallMethod(MonoBehaviour mb, string name, object arg)
         {
-            var m = Find(mb.GetType(), name);
+            var m = FindMethod(mb.GetType(), name);
             if (m == null) return false;
             try
             {
@@ -247,7 +247,7 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => StartCoroutine(routine, null);
         public Coroutine StartCoroutine(string methodName, object value = null)
         {
-            var m = Engine.Find(GetType(), methodName);
+            var m = Engine.FindMethod(GetType(), methodName);
             if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
             var e = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
             return StartCoroutine(e, methodName);
