@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The build's first jobs: first-commit components running on the stand-ins in this process.</summary>
+    /// <summary>The game's components running on the stand-ins in this process.</summary>
     public class BuildTests
     {
         [Fact]

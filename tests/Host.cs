@@ -30,7 +30,7 @@ namespace Tests
                 process.BeginErrorReadLine();
                 for (int i = 0; i < 300 && !process.HasExited; i++)
                 {
-                    try { new WebClientProbe().Get(Url + "/v1/clock/"); return; } catch { Thread.Sleep(100); }
+                    try { new HttpProbe().Get(Url + "/v1/clock/"); return; } catch { Thread.Sleep(100); }
                 }
                 try { process.Kill(true); } catch { }
             }
@@ -80,7 +80,7 @@ namespace Tests
 
         public void Dispose() { try { process.Kill(true); } catch { } process.Dispose(); }
 
-        class WebClientProbe
+        class HttpProbe
         {
             public void Get(string url) { using var c = new System.Net.Http.HttpClient(); c.GetStringAsync(url).Wait(); }
         }
@@ -137,8 +137,8 @@ namespace Tests
         readonly string tz = Environment.GetEnvironmentVariable("TZ");
         public DeviceClock(int hour)
         {
-            int k = ((hour - DateTime.UtcNow.Hour) % 24 + 36) % 24 - 12;
-            Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + (k == 0 ? "" : (k > 0 ? "-" : "+") + Math.Abs(k)));
+            int offset = ((hour - DateTime.UtcNow.Hour) % 24 + 36) % 24 - 12;
+            Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + (offset == 0 ? "" : (offset > 0 ? "-" : "+") + Math.Abs(offset)));
             TimeZoneInfo.ClearCachedData();
         }
         public void Dispose() { Environment.SetEnvironmentVariable("TZ", tz); TimeZoneInfo.ClearCachedData(); }
