@@ -42,7 +42,6 @@ namespace UnityEngine.Networking
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         readonly HttpRequestMessage message;
-        readonly string url, method;
         public UploadHandler uploadHandler;
         public DownloadHandler downloadHandler;
         public string error { get; private set; }
@@ -52,7 +51,6 @@ namespace UnityEngine.Networking
 
         public UnityWebRequest(string url, string method)
         {
-            this.url = url; this.method = method;
             message = new HttpRequestMessage(new HttpMethod(method), url);
         }
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() };
