@@ -27,8 +27,6 @@ namespace UnityEngine
         public const float FrameTime = 1f / 60f;
         /// <summary>Host side: whether frames wait for real time (60 a second), as on a device.</summary>
         public static bool RealTimePacing = true;
-        /// <summary>Host side: the name of the scene now built.</summary>
-        public static string CurrentScene { get; internal set; } = "";
 
         internal static void Register(GameObject go) => all.Add(go);
         /// <summary>Host side: takes an object made in code out of the scene, as a prefab asset.</summary>
@@ -71,7 +69,7 @@ namespace UnityEngine
         {
             foreach (var go in AllObjects().Where(g => g.transform.parent == null)) DestroyNow(go);
             all.Clear(); toDestroy.Clear(); coroutines.Clear(); invokes.Clear(); scenes.Clear();
-            pendingScene = null; pendingSceneOp = null; CurrentScene = ""; paceStart = null; fixedAccumulator = 0;
+            pendingScene = null; pendingSceneOp = null; paceStart = null; fixedAccumulator = 0;
             Time.Reset(); Input.Reset(); Application.quitRequested = false;
         }
 
@@ -79,7 +77,6 @@ namespace UnityEngine
         {
             if (!scenes.TryGetValue(name, out var build)) { Debug.LogError("Scene '" + name + "' couldn't be loaded"); return; }
             foreach (var go in AllObjects().Where(g => g.transform.parent == null && !g.keepOnLoad)) DestroyNow(go);
-            CurrentScene = name;
             Build(build);
         }
 
@@ -156,7 +153,7 @@ namespace UnityEngine
             invokes.RemoveAll(i => i.owner.destroyed);
         }
 
-        internal static MethodInfo Find(Type type, string name)
+        internal static MethodInfo FindMethod(Type type, string name)
         {
             if (methods.TryGetValue((type, name), out var m)) return m;
             for (var t = type; t != null && m == null; t = t.BaseType)
@@ -171,7 +168,7 @@ namespace UnityEngine
         /// an enumerator runs as a coroutine. Returns whether the method exists.</summary>
         internal static bool CallMethod(MonoBehaviour mb, string name, object arg)
         {
-            var m = Find(mb.GetType(), name);
+            var m = FindMethod(mb.GetType(), name);
             if (m == null) return false;
             try
             {
@@ -250,7 +247,7 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => StartCoroutine(routine, null);
         public Coroutine StartCoroutine(string methodName, object value = null)
         {
-            var m = Engine.Find(GetType(), methodName);
+            var m = Engine.FindMethod(GetType(), methodName);
             if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
             var e = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
             return StartCoroutine(e, methodName);
@@ -269,8 +266,6 @@ namespace UnityEngine
         }
         /// <summary>By name: stops only the coroutines started with that name, as in Unity.</summary>
         public void StopCoroutine(string methodName) { foreach (var co in Engine.coroutines.Where(c => c.owner == this && c.methodName == methodName).ToList()) co.Stop(); }
-        public void StopCoroutine(Coroutine routine) => routine?.Stop();
-        public void StopCoroutine(IEnumerator routine) { foreach (var co in Engine.coroutines.Where(c => c.owner == this && c.Holds(routine)).ToList()) co.Stop(); }
         public void StopAllCoroutines() { foreach (var co in Engine.coroutines.Where(c => c.owner == this).ToList()) co.Stop(); }
 
         /// <summary>Calls the method after t seconds of scaled time, even if the object was deactivated meanwhile.</summary>
@@ -324,7 +319,6 @@ namespace UnityEngine
         {
             this.owner = owner; this.methodName = methodName; stack.Push(routine);
         }
-        internal bool Holds(IEnumerator e) => stack.Contains(e);
         internal void Stop() { finished = true; Engine.coroutines.Remove(this); }
 
         bool Ready()
@@ -393,7 +387,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(src.name, false) { tag = src.tag, layer = src.layer, activeSelfFlag = src.activeSelfFlag };
+            var go = new GameObject(src.name, false) { tag = src.tag, activeSelfFlag = src.activeSelfFlag };
             map[src] = go;
             foreach (var c in src.components)
             {
@@ -450,13 +444,11 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
     [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
     }
 }
 

@@ -12,7 +12,6 @@ namespace UnityEngine
         public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
         public Vector2 sizeDelta = new Vector2(100, 100);
         public Vector2 offsetMax;
-        public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
     }
 
     public static class RectTransformUtility
@@ -43,7 +42,6 @@ namespace UnityEngine.UI
     public struct UILineInfo
     {
         public int startCharIdx;
-        public int height;
     }
 
     public class TextGenerator
@@ -56,7 +54,6 @@ namespace UnityEngine.UI
     {
         public string text = "";
         public int fontSize = 14;
-        public float lineSpacing = 1f;
 
         /// <summary>Lays the text out: full-width characters take the font size, others half of it;
         /// a line breaks at '\n' or where the next character would pass the width.</summary>
@@ -67,19 +64,18 @@ namespace UnityEngine.UI
                 var rt = rectTransform;
                 float width = rt == null ? float.PositiveInfinity : rt.sizeDelta.x;
                 float height = rt == null ? float.PositiveInfinity : rt.sizeDelta.y;
-                float lineHeight = fontSize * lineSpacing;
                 var lines = new List<UILineInfo>();
                 string s = text ?? "";
                 int start = 0; float x = 0;
-                lines.Add(new UILineInfo { startCharIdx = 0, height = fontSize });
+                lines.Add(new UILineInfo { startCharIdx = 0 });
                 for (int i = 0; i < s.Length; i++)
                 {
-                    if (s[i] == '\n') { start = i + 1; x = 0; lines.Add(new UILineInfo { startCharIdx = start, height = fontSize }); continue; }
+                    if (s[i] == '\n') { start = i + 1; x = 0; lines.Add(new UILineInfo { startCharIdx = start }); continue; }
                     float w = s[i] < 0x2E80 ? fontSize * 0.5f : fontSize;
-                    if (x + w > width && i > start) { start = i; x = 0; lines.Add(new UILineInfo { startCharIdx = start, height = fontSize }); }
+                    if (x + w > width && i > start) { start = i; x = 0; lines.Add(new UILineInfo { startCharIdx = start }); }
                     x += w;
                 }
-                int fit = float.IsInfinity(height) ? lines.Count : System.Math.Max(0, (int)(height / lineHeight));
+                int fit = float.IsInfinity(height) ? lines.Count : System.Math.Max(0, (int)(height / fontSize));
                 if (lines.Count > fit) lines.RemoveRange(fit, lines.Count - fit);
                 return new TextGenerator { lines = lines };
             }
@@ -108,7 +104,6 @@ namespace UnityEngine.UI
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     public abstract class UnityEventBase
     {
@@ -120,7 +115,6 @@ namespace UnityEngine.Events
         List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
         public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke() { foreach (var c in calls.ToArray()) c(); }
         internal override UnityEventBase Copy()
         {
